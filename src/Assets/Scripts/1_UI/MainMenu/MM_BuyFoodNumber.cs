@@ -1,0 +1,96 @@
+using System;
+using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.UI;
+
+public class MM_BuyFoodNumber : MonoBehaviour
+{
+	public InputField tx_Number;
+
+	public Text tx_UnitPrice;
+
+	public Text tx_TotalPrice;
+
+	public Button bt_OK;
+
+	public Button bt_Add;
+
+	public Button bt_Minus;
+
+	public int Number
+	{
+		get
+		{
+			return Convert.ToInt32(this.tx_Number.text);
+		}
+		set
+		{
+			this.tx_Number.text = value.ToString();
+			this.TotalPrice = this.Number * this.UnitPrice;
+		}
+	}
+
+	public int UnitPrice
+	{
+		get
+		{
+			return Convert.ToInt32(this.tx_UnitPrice.text);
+		}
+		set
+		{
+			this.tx_UnitPrice.text = value.ToString();
+		}
+	}
+
+	private int TotalPrice
+	{
+		get
+		{
+			return Convert.ToInt32(this.tx_TotalPrice.text);
+		}
+		set
+		{
+			this.tx_TotalPrice.text = value.ToString();
+		}
+	}
+
+	private void Start()
+	{
+		((UnityEvent)this.bt_OK.onClick).AddListener(new UnityAction(this.OnOKClick));
+		((UnityEvent)this.bt_Add.onClick).AddListener(new UnityAction(this.OnAddClick));
+		((UnityEvent)this.bt_Minus.onClick).AddListener(new UnityAction(this.OnMinusClick));
+		((UnityEvent<string>)this.tx_Number.onEndEdit).AddListener(new UnityAction<string>(this.OnNumberEndEdit));
+		base.transform.GetComponent<UIWindow>().onWindowHided = new UIWindow.OnWindowHided(this.OnWindowHided);
+	}
+
+	private void OnNumberEndEdit(string Text)
+	{
+		this.Number = Convert.ToInt32(Text);
+	}
+
+	private void OnOKClick()
+	{
+		base.transform.GetComponent<UIWindow>().HideWindow();
+	}
+
+	private void OnAddClick()
+	{
+		if (this.Number < 99)
+		{
+			this.Number++;
+		}
+	}
+
+	private void OnMinusClick()
+	{
+		if (this.Number > 1)
+		{
+			this.Number--;
+		}
+	}
+
+	private void OnWindowHided()
+	{
+		UnityEngine.Object.Destroy(base.gameObject);
+	}
+}
