@@ -22,7 +22,7 @@ public class MM_MBLW_Cornucopia : BuildListWindow {
 	}
 
 	private void OnUse() {
-		StartCoroutine (UpGameDataControl.ugdc.GetData("/game/building/gift", SignIn, new WWWPost.BuildAccomplish(MM_Build.CornucopiaID)));
+		StartCoroutine (UpGameDataControl.ugdc.GetData("/game/building/gift", SignIn, new WWWPost.BuildAccomplish(MM_Build.CornucopiaID, 0)));
 	}
 
 	private IEnumerator SignIn(WWWPost.Response response, MsgBox msgBox) {

@@ -322,7 +322,7 @@ public class MM_Build : MonoBehaviour
 	{
 		StartCoroutine (UpGameDataControl.ugdc.GetData (
 			"/game/building/floor/finish/fast", 
-			GetFloorFinishAsset));
+			GetFloorFinishAsset, null));
 	}
 
 	void OnAccomplishClick ()

@@ -85,7 +85,7 @@ public class MM_MBLW_Vortex : BuildListWindow
 
     void OnMsgBoxClose(MsgBoxType msgBoxType)//使用确定回调
     {
-        if (msgBoxType == MsgBoxType.ok)
+        if (msgBoxType == MsgBoxType.OK)
         {
             GO_SelectItem.GetComponent<UIWindow>().HideWindow();
             StartCoroutine(UpGameDataControl.ugdc.GetData("/game/building/fishing", BuildingFishing,
@@ -132,7 +132,7 @@ public class MM_MBLW_Vortex : BuildListWindow
             MainMenu.mainMenu.UpdateGamePlayerData(response.player);
         }
         StageControl.CreateStage(response.gain_unit.unit_id.ToString("000") +
-            (response.gain_unit.evo_step == 0 ? "ydengchang" : "dengchang"));
+            (response.gain_unit.evo_step == 0 ? "ydengchang" : "dengchang"), null);
 
         yield return new WaitForEndOfFrame();
         msgBox.Hide();

@@ -437,7 +437,7 @@ public class StoryEdit : MonoBehaviour
         {
             try
             {
-                SS = JsonUtility.FromJson<StorySave>(IsAESON ? AES.AESDecrypt(wwwLoad.text, "<AES_KEY>") : wwwLoad.text);
+                SS = JsonUtility.FromJson<StorySave>(IsAESON ? AES.AESDecrypt(wwwLoad.text, "") : wwwLoad.text);
             }
             catch (System.Exception)
             {
@@ -724,7 +724,7 @@ public class StoryEdit : MonoBehaviour
             }
         }
 
-        return IOFile.CreateFile(FileName + ".json", IsAESON ? AES.AESEncrypt(JsonUtility.ToJson(new StorySave(出场角色列表, GO_出场角色列表, SL)), "<AES_KEY>") : JsonUtility.ToJson(new StorySave(出场角色列表, GO_出场角色列表, SL)));
+        return IOFile.CreateFile(FileName + ".json", IsAESON ? AES.AESEncrypt(JsonUtility.ToJson(new StorySave(出场角色列表, GO_出场角色列表, SL)), "") : JsonUtility.ToJson(new StorySave(出场角色列表, GO_出场角色列表, SL)));
     }
 
     void LogError(string storyText, int ID, string ErrorText)

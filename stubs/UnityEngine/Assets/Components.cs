@@ -1,0 +1,135 @@
+// Stand-in for Unity's AudioSource, Camera, GUITexture and Animator (bool parameters send their view-given messages like clip events).
+using System;
+using System.Collections.Generic;
+using System.Text.Json;
+
+namespace UnityEngine
+{
+    public sealed class AudioSource : Behaviour
+    {
+        public AudioClip clip;
+        public float volume = 1f;
+        public bool loop;
+        [NonSerialized] bool m_Playing;
+        [NonSerialized] float m_Start;
+
+        public bool isPlaying => m_Playing && clip != null && (loop || Time.realtimeSinceStartup - m_Start < clip.length);
+
+        public void Play()
+        {
+            m_Playing = true;
+            m_Start = Time.realtimeSinceStartup;
+        }
+
+        public void Stop() => m_Playing = false;
+    }
+
+    public sealed class Camera : Behaviour
+    {
+        public RenderTexture targetTexture;
+        public bool orthographic;
+        public Color backgroundColor;
+
+        public static Camera main
+        {
+            get
+            {
+                var go = GameObject.Find("Main Camera");
+                return go != null ? go.GetComponent<Camera>() : null;
+            }
+        }
+    }
+
+    public sealed class GUITexture : Behaviour
+    {
+        public Rect pixelInset;
+
+        public bool HitTest(Vector3 screenPosition, Camera camera) => false;
+    }
+
+    public sealed class Animator : Behaviour
+    {
+        [Serializable]
+        internal class BoolEvent
+        {
+            public string name, onTrue, onFalse;
+            public bool start;
+        }
+
+        [SerializeField] List<BoolEvent> m_Events = new List<BoolEvent>();
+        [NonSerialized] Dictionary<string, float> m_Values;
+
+        Dictionary<string, float> Values
+        {
+            get
+            {
+                if (m_Values == null)
+                {
+                    m_Values = new Dictionary<string, float>();
+                    foreach (var e in m_Events)
+                    {
+                        m_Values[e.name] = e.start ? 1 : 0;
+                    }
+                }
+                return m_Values;
+            }
+        }
+
+        // A view's entry: parameter name -> [message when true, message when false, starting value].
+        internal void Configure(string parameter, JsonElement entry)
+        {
+            var e = new BoolEvent { name = parameter };
+            var a = entry.ValueKind == JsonValueKind.Array ? new List<JsonElement>(entry.EnumerateArray()) : new List<JsonElement>();
+            string At(int i) => i < a.Count && a[i].ValueKind == JsonValueKind.String ? a[i].GetString() : null;
+            e.onTrue = At(0);
+            e.onFalse = At(1);
+            e.start = a.Count > 2 && a[2].ValueKind == JsonValueKind.True;
+            m_Events.RemoveAll(x => x.name == parameter);
+            m_Events.Add(e);
+            m_Values = null;
+        }
+
+        internal override void OnEngineAwake()
+        {
+            foreach (var e in m_Events)
+            {
+                if (e.start)
+                {
+                    Send(e.onTrue);
+                }
+            }
+        }
+
+        void Send(string message)
+        {
+            if (!string.IsNullOrEmpty(message))
+            {
+                Engine.Schedule(0.25f, () =>
+                {
+                    if (this && gameObject.activeInHierarchy)
+                    {
+                        gameObject.SendMessageToBehaviours(message);
+                    }
+                });
+            }
+        }
+
+        public bool GetBool(string name) => Values.TryGetValue(name, out var v) && v != 0;
+        public void SetInteger(string name, int value) => Values[name] = value;
+        public void SetFloat(string name, float value) => Values[name] = value;
+
+        public void SetBool(string name, bool value)
+        {
+            if (GetBool(name) == value)
+            {
+                return;
+            }
+            Values[name] = value ? 1 : 0;
+            var e = m_Events.Find(x => x.name == name);
+            if (e != null)
+            {
+                Send(value ? e.onTrue : e.onFalse);
+            }
+        }
+    }
+}
