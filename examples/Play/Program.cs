@@ -1,7 +1,7 @@
 // The host's part of the start, as the Unity player does it before the game's scripts run:
 // register the scenes, load the first one ("Advice", or the scene named by the first argument), then run the console.
 using System;
-using UnityEngine.Headless;
+using Headless = UnityEngine.Headless.Player;
 using UnityEngine.SceneManagement;
 
 static class Program
@@ -10,6 +10,6 @@ static class Program
     {
         Scenes.Register();
         SceneManager.LoadScene(args.Length > 0 ? args[0] : "Advice");
-        Player.Run(Console.In, Console.Out);
+        Headless.Run(Console.In, Console.Out);
     }
 }

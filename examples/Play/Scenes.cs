@@ -1,5 +1,5 @@
 using UnityEngine;
-using UnityEngine.Headless;
+using Headless = UnityEngine.Headless.Player;
 
 /// <summary>
 /// The game's scenes as the editor would have saved them: the root objects the scripts find by name,
@@ -9,8 +9,8 @@ public static class Scenes
 {
     public static void Register()
     {
-        Player.RegisterScene("Advice", BuildAdvice);
-        Player.RegisterScene("Login", BuildLogin);
+        Headless.RegisterScene("Advice", BuildAdvice);
+        Headless.RegisterScene("Login", BuildLogin);
     }
 
     /// <summary>Splash: Advice waits three seconds, then loads "Login".</summary>

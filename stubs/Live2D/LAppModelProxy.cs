@@ -14,10 +14,7 @@ public class LAppModelProxy : MonoBehaviour
     /// <summary>Loads the model file at path; throws when it is missing or not a model file.</summary>
     public void Load()
     {
-        string json = FileManager.LoadString(path);
-        if (json == null)
-            throw new FileNotFoundException("Live2D model not found", path);
-        model = new LAppModel(this, json);
+        model = new LAppModel(this, FileManager.LoadString(path));
     }
 }
 
@@ -49,7 +46,7 @@ public class LAppModel
     public void PreloadingAudio(string motion, int index)
     {
         if (motionSounds.TryGetValue(motion, out List<string> sounds) && index < sounds.Count && sounds[index] != null)
-            preloadingAudioList.Add(motion + "_" + index, FileManager.LoadAssetsSound(Path.GetFileName(sounds[index])));
+            preloadingAudioList.Add(motion + "_" + index, FileManager.LoadAssetsSound(Path.GetDirectoryName(proxy.path) + "/" + sounds[index]));
     }
 
     /// <summary>Loads the sounds of every motion.</summary>

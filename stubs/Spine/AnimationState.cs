@@ -8,7 +8,6 @@ namespace Spine
     {
         public string Animation;
         public bool Loop;
-        public float Delay;
         public float Time;
     }
 
@@ -32,7 +31,7 @@ namespace Spine
 
         public TrackEntry AddAnimation(int trackIndex, string animationName, bool loop, float delay)
         {
-            TrackEntry entry = new TrackEntry { Animation = animationName, Loop = loop, Delay = delay, Time = -delay };
+            TrackEntry entry = new TrackEntry { Animation = animationName, Loop = loop, Time = -delay };
             if (!tracks.TryGetValue(trackIndex, out List<TrackEntry> queue))
                 tracks[trackIndex] = queue = new List<TrackEntry>();
             queue.Add(entry);

@@ -1,6 +1,6 @@
 using System;
 using System.IO;
-using UnityEngine.Headless;
+using Console = UnityEngine.Headless.Player;
 using UnityEngine.SceneManagement;
 using Xunit;
 
@@ -27,10 +27,10 @@ public sealed class TestGame : IDisposable
 	/// <summary>Builds the start scene anew, as a new start of the game with the same PlayerPrefs.</summary>
 	public void Start(string scene = "Advice")
 	{
-		Player.Reset();
+		Console.Reset();
 		Scenes.Register();
 		SceneManager.LoadScene(scene);
-		Player.Settle();
+		Console.Settle();
 	}
 
 	public string Do(params string[] commands)
@@ -38,12 +38,12 @@ public sealed class TestGame : IDisposable
 		string printed = string.Empty;
 		foreach (string command in commands)
 		{
-			printed += Player.Execute(command);
+			printed += Console.Execute(command);
 		}
 		return printed;
 	}
 
-	public string Screen => Player.Screen();
+	public string Screen => Console.Screen();
 
 	/// <summary>Waits until the screen shows the text, or fails after the given seconds.</summary>
 	public string WaitFor(string text, float seconds = 20)
@@ -55,22 +55,24 @@ public sealed class TestGame : IDisposable
 			{
 				return screen;
 			}
-			Player.RunFrames(0.5F);
+			Console.RunFrames(0.5F);
 		}
 		Assert.Fail("screen never showed \"" + text + "\":\n" + Screen);
 		return null;
 	}
 
-	/// <summary>From the start to the login window, then logs in with the account.</summary>
+	/// <summary>From the login-or-register window, logs in with the account.</summary>
 	public string Login(string username, string password)
 	{
-		WaitFor("登陆");
-		return Do("click bt_Login", "type Login/if_Username " + username, "type Login/if_Password " + password, "click Login/bt_Login");
+		WaitFor("LoginOrRegister(Clone)/Login");
+		Do("click LoginOrRegister(Clone)/Login");
+		WaitFor("tx_UserID");
+		return Do("type tx_UserID " + username, "type tx_UserPWD " + password, "click Login(Clone)/bt_OK");
 	}
 
 	public void Dispose()
 	{
-		Player.Reset();
+		Console.Reset();
 		Server.Stop();
 	}
 }

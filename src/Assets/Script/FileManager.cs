@@ -1,5 +1,4 @@
 using System.Collections;
-using System.IO;
 using UnityEngine;
 
 /// <summary>
@@ -34,15 +33,6 @@ public static class FileManager
     /// </summary>
     public static AudioClip LoadAssetsSound(string name)
     {
-        string[] names = wwwLoad.assetBundle.GetAllAssetNames();
-        name = name.ToLower();
-        for (int i = 0; i < names.Length; i++)
-        {
-            if (Path.GetFileName(names[i]) == name || Path.GetFileNameWithoutExtension(names[i]) == name)
-            {
-                return wwwLoad.assetBundle.LoadAsset<AudioClip>(names[i]);
-            }
-        }
-        return null;
+        return wwwLoad.assetBundle.LoadAsset<AudioClip>(name);
     }
 }

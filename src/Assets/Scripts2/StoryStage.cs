@@ -555,7 +555,7 @@ public class IOFile
         try
         {
             StreamWriter objStreamWriter;
-            FileInfo objFileInfo = new FileInfo(Application.dataPath + "\\Story\\" + FileName);
+            FileInfo objFileInfo = new FileInfo(Application.dataPath + "/Story/" + FileName);
             objStreamWriter = objFileInfo.CreateText();
             objStreamWriter.Write(Data);
             objStreamWriter.Close();

@@ -11,7 +11,7 @@ namespace UnityEngine
         public static float realtimeSinceStartup { get { return Engine.Now; } }
     }
 
-    public enum KeyCode { None = 0, Backspace = 8, Return = 13, Escape = 27, Space = 32, BackQuote = 96, Home = 278 }
+    public enum KeyCode { None = 0, Escape = 27, BackQuote = 96, Home = 278 }
 
     public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
 
@@ -37,7 +37,7 @@ namespace UnityEngine
         public static bool GetKeyDown(KeyCode k) { return Engine.frameCount == keyFrame && k == key; }
     }
 
-    public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13 }
+    public enum RuntimePlatform { WindowsPlayer = 2, IPhonePlayer = 8, Android = 11 }
 
     public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
 

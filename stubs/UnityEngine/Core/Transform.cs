@@ -18,8 +18,6 @@ namespace UnityEngine
 
         internal List<Transform> Siblings { get { return m_Parent != null ? m_Parent.m_Children : gameObject.m_Scene ? Engine.roots : null; } }
 
-        public void SetParent(Transform parent) { SetParent(parent, true); }
-
         public void SetParent(Transform parent, bool worldPositionStays)
         {
             Siblings?.Remove(this);
