@@ -11,6 +11,7 @@ public static class Scenes
     {
         Headless.RegisterScene("Advice", BuildAdvice);
         Headless.RegisterScene("Login", BuildLogin);
+        StoryEditorScene.Register();
     }
 
     /// <summary>Splash: Advice waits three seconds, then loads "Login".</summary>

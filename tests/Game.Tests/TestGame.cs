@@ -45,26 +45,39 @@ public sealed class TestGame : IDisposable
 
 	public string Screen => Console.Screen();
 
-	/// <summary>Waits until the screen shows the text, or fails after the given seconds.</summary>
-	public string WaitFor(string text, float seconds = 20)
+	/// <summary>Waits until the screen shows one of the texts (then a second more, as a player would before the next click), or fails after half a minute.</summary>
+	public string WaitFor(params string[] texts)
 	{
-		for (float t = 0; t < seconds; t += 0.5F)
+		for (float t = 0; t < 30; t += 0.5F)
 		{
 			string screen = Screen;
-			if (screen.Contains(text))
+			if (Array.Exists(texts, screen.Contains))
 			{
-				return screen;
+				Console.RunFrames(1);
+				return Screen;
 			}
 			Console.RunFrames(0.5F);
 		}
-		Assert.Fail("screen never showed \"" + text + "\":\n" + Screen);
+		Assert.Fail("screen never showed \"" + string.Join("\" or \"", texts) + "\":\n" + Screen);
 		return null;
 	}
 
-	/// <summary>From the login-or-register window, logs in with the account.</summary>
+	/// <summary>Start-up up to the login-or-register window, accepting the data update when it is asked.</summary>
+	public string ToLoginOrRegister()
+	{
+		string screen = WaitFor("LoginOrRegister(Clone)/Login", "检查到需要更新的数据包");
+		if (screen.Contains("检查到需要更新的数据包"))
+		{
+			Do("click MsgBox/bt_OK");
+			screen = WaitFor("LoginOrRegister(Clone)/Login");
+		}
+		return screen;
+	}
+
+	/// <summary>From the start, logs in with the account.</summary>
 	public string Login(string username, string password)
 	{
-		WaitFor("LoginOrRegister(Clone)/Login");
+		ToLoginOrRegister();
 		Do("click LoginOrRegister(Clone)/Login");
 		WaitFor("tx_UserID");
 		return Do("type tx_UserID " + username, "type tx_UserPWD " + password, "click Login(Clone)/bt_OK");

@@ -128,6 +128,12 @@ namespace UnityEngine
             var e = m_Events.Find(x => x.name == name);
             if (e != null)
             {
+                // The show/hide clip fades the window's CanvasGroup in or out.
+                var group = GetComponent<CanvasGroup>();
+                if (group != null)
+                {
+                    group.alpha = value ? 1 : 0;
+                }
                 Send(value ? e.onTrue : e.onFalse);
             }
         }

@@ -131,7 +131,7 @@ namespace UnityEngine.Headless
                 if (sel != null && !sel.interactable) { Print("refused: " + path + ": not interactable"); return null; }
                 for (var x = t; x != null; x = x.parent)
                     foreach (var cg in x.GetComponents<CanvasGroup>())
-                        if (!cg.blocksRaycasts || !cg.interactable)
+                        if (!cg.blocksRaycasts || !cg.interactable || cg.alpha == 0)
                         {
                             Print("refused: " + path + ": blocked by CanvasGroup on " + PathOf(x));
                             return null;
@@ -157,6 +157,7 @@ namespace UnityEngine.Headless
             var sb = new StringBuilder();
             foreach (var t in Engine.Hierarchy(true))
             {
+                if (Hidden(t)) continue;
                 var kinds = new List<string>();
                 var d = new StringBuilder();
                 foreach (var c in t.gameObject.m_Components)
@@ -180,6 +181,15 @@ namespace UnityEngine.Headless
                 sb.Append(new string(' ', 2 * depth)).Append(PathOf(t)).Append(" [").Append(string.Join(",", kinds)).Append(']').Append(d).Append('\n');
             }
             return sb.ToString();
+        }
+
+        // Under a CanvasGroup faded out to nothing: not on the screen.
+        static bool Hidden(Transform t)
+        {
+            for (; t != null; t = t.parent)
+                foreach (var cg in t.GetComponents<CanvasGroup>())
+                    if (cg.alpha == 0) return true;
+            return false;
         }
 
         static string Esc(string s) { return (s ?? "").Replace("\r", "").Replace("\n", "\\n"); }
