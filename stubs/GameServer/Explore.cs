@@ -11,14 +11,15 @@ public partial class GameServer
         int[] Ids(string name, object key) => R(name, key)?.Deserialize<int[]>() ?? new int[0];
         GameStageMapDefineStages Def(GameUsableStage st) => State.define_stages.First(d => d.id == st.stage_id);
         bool Due(GameUsableStage st) => st.mode == 2 || Def(st).type == 2 || Now >= st.finished_at;
-        void Open(PlayerState p, int mapId, int index)
+        // Opens the map's first closed stage (normal stages, then the boss).
+        void Open(PlayerState p, int mapId)
         {
             var m = State.define_maps.First(d => d.id == mapId).stage;
-            var order = m.normal.Concat(m.boss).ToArray();
-            if (index >= order.Length) return;
-            var st = p.Stage(order[index]);
-            if (st == null) p.stages.Add(st = new GameUsableStage { stage_id = order[index], map_id = mapId });
-            if (st.status == 0) st.status = 1;
+            int id = m.normal.Concat(m.boss).FirstOrDefault(i => (p.Stage(i)?.status ?? 0) == 0);
+            if (id == 0) return;
+            var st = p.Stage(id);
+            if (st == null) p.stages.Add(st = new GameUsableStage { stage_id = id, map_id = mapId });
+            st.status = 1;
         }
         int[] Found(PlayerState p, int[] unitIds)
         {
@@ -46,7 +47,7 @@ public partial class GameServer
             var map = a.player.maps.Find(m => m.map_id == id);
             if (map == null || map.status != 5) return Refuse("该地图没有新的事件");
             map.status = 1;
-            Open(a.player, id, 0);
+            Open(a.player, id);
             return new { status = 1, event_result = new { run_event = new { story = (string)R("map_events", id) } } };
         });
         On("/game/stage/explore", (q, a) =>
@@ -120,8 +121,7 @@ public partial class GameServer
             st.battle_result = 1;
             st.progress = 100;
             st.ext = null;
-            var order = State.define_maps.First(d => d.id == st.map_id).stage;
-            Open(p, st.map_id, order.normal.Concat(order.boss).ToList().IndexOf(st.stage_id) + 1);
+            Open(p, st.map_id);
             return new { status = 1, player = p.profile, single_party = party, now_stage = st, explore_result = new { exp, gold, soul, progress = 100, items, unit = units } };
         });
     }

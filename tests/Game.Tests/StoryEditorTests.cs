@@ -22,12 +22,14 @@ public class StoryEditorTests
         g.Start("StoryEditor");
     }
 
-    static string Log() => GameObject.Find("if_控制台文本").GetComponent<InputField>().text;
+    static InputField Console => GameObject.Find("if_控制台文本").GetComponent<InputField>();
+    static string Log() => Console.text;
 
     // One editor console command on a cleared console; returns what it logged.
     static string Cmd(TestGame g, string command)
     {
-        g.Do("type if_控制台输入 cls", "type if_控制台输入 " + command);
+        Console.text = string.Empty;
+        g.Do("type if_控制台输入 " + command);
         return Log();
     }
 

@@ -27,7 +27,6 @@ public class StoryTests
         g.Do("type InputName/tx_Name 小明", "click InputName/bt_OK");
         Player player = g.Server.State.Account("newbie").player.profile;
         string seen = PlayThrough(g, () => player.status == 1);
-        System.IO.File.WriteAllText("/tmp/st/seen.txt", seen);
         Assert.Contains("小明在山间的旧宅里醒来", seen);
         Assert.Contains("\"去探索地图\"", seen);
         Assert.Equal(1, player.status);

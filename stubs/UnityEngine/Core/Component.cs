@@ -45,6 +45,10 @@ namespace UnityEngine
 
         public Coroutine StartCoroutine(IEnumerator routine)
         {
+            if (m_Destroyed)
+            {
+                throw new NullReferenceException("The object of type '" + GetType().Name + "' has been destroyed but you are still trying to access it.");
+            }
             if (!gameObject.activeInHierarchy)
             {
                 Engine.ReportError("Coroutine couldn't be started because the game object '" + name + "' is inactive!");

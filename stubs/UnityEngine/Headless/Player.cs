@@ -118,8 +118,11 @@ namespace UnityEngine.Headless
         }
 
         // The object whose hierarchy path ends with PATH (first in hierarchy order), or null after printing why not.
+        // PATH#N takes the N-th active match instead.
         static GameObject Target(string path)
         {
+            int hash = path.LastIndexOf('#'), nth = 1;
+            if (hash > 0 && int.TryParse(path.Substring(hash + 1), out nth)) path = path.Substring(0, hash);
             var segs = path.Split('/');
             GameObject inactive = null;
             foreach (var t in Engine.Hierarchy(false))
@@ -127,6 +130,7 @@ namespace UnityEngine.Headless
                 if (!Matches(t, segs)) continue;
                 var g = t.gameObject;
                 if (!g.activeInHierarchy) { inactive = inactive ?? g; continue; }
+                if (--nth > 0) continue;
                 var sel = g.GetComponent<Selectable>();
                 if (sel != null && !sel.interactable) { Print("refused: " + path + ": not interactable"); return null; }
                 for (var x = t; x != null; x = x.parent)
