@@ -17,7 +17,7 @@ public class MainMenuTests
 	static void Restart(TestGame game)
 	{
 		UpGameDataControl.OnTimer.Clear();
-		Restart(game);
+		game.Start();
 	}
 
 	[Fact]

@@ -39,11 +39,11 @@ namespace UnityEngine
 
         public string[] GetAllAssetNames() => m_Names.ToArray();
 
-        // A full path, a file name or a file name without extension, case-insensitive.
+        // A full path (its extension optional), a file name or a file name without extension, case-insensitive.
         internal string Find(string name)
         {
             name = name.Replace('\\', '/').ToLowerInvariant();
-            return m_Names.Find(n => n == name) ?? m_Names.Find(n => Path.GetFileName(n) == name) ?? m_Names.Find(n => Path.GetFileNameWithoutExtension(n) == name);
+            return m_Names.Find(n => n == name || n == name + Path.GetExtension(n)) ?? m_Names.Find(n => Path.GetFileName(n) == name) ?? m_Names.Find(n => Path.GetFileNameWithoutExtension(n) == name);
         }
 
         public Object LoadAsset(string name) => LoadAsset(name, typeof(Object));
