@@ -18,7 +18,7 @@ public class InboxTests
         g.Do("click bt_WareHouse");
         string s = g.WaitFor("早稻田图纸");
         Assert.Contains("鱼跃池图纸", s);
-        foreach (var (tab, name, more, count) in new[] { ("bt_Gift", "檀木雕像", "枣泥绿豆糕", "\"3\""), ("bt_Bait", "鲜味球", "虾鲜球", "\"2\""),
+        foreach (var (tab, name, more, count) in new[] { ("bt_Gift", "檀木雕像", "枣泥绿豆糕", "\"3\""), ("bt_Bait", "硬肉脯", "鲜味球", "\"2\""),
             ("bt_Food", "小片鼠肉", "小粒豆子", "\"10\""), ("bt_Debris", "灵丹碎片", "祸斗沉睡的记忆", "\"5\"") })
         {
             g.Do("click " + tab);

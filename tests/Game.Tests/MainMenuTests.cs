@@ -4,20 +4,12 @@ using Xunit;
 /// <summary>Jobs 4 and 5: main menu (without the tutorial) and settings.</summary>
 public class MainMenuTests
 {
-	// A new start has no timers of earlier runs (see Restart).
 	static TestGame InMainMenu()
 	{
-		UpGameDataControl.OnTimer.Clear();
 		var game = new TestGame();
 		game.Login("player", "player123");
 		game.WaitFor("测试玩家");
 		return game;
-	}
-
-	static void Restart(TestGame game)
-	{
-		UpGameDataControl.OnTimer.Clear();
-		game.Start();
 	}
 
 	[Fact]
@@ -67,7 +59,7 @@ public class MainMenuTests
 	public void LostSessionReconnectsOrOffersToLogInAgain()
 	{
 		using var game = InMainMenu();
-		Restart(game);
+		game.Start();
 		game.WaitFor("测试玩家");
 		game.Server.ExpireSession("player");
 		MainMenu.alertTime = 180;
@@ -92,7 +84,7 @@ public class MainMenuTests
 		Assert.Equal(0.25F, GameObject.Find("GameAudio").GetComponent<AudioSource>().volume);
 		game.Do("click MM_Other(Clone)/bt_Close", "click bt_Exit");
 		Assert.True(UnityEngine.Headless.Player.Quit);
-		Restart(game);
+		game.Start();
 		game.WaitFor("小明");
 		Assert.Equal(0.5F, GameObject.Find("GameBGM").GetComponent<AudioSource>().volume);
 		Assert.Contains("tx_Voice [Text] \"75%\"", game.Do("click bt_Set", "click bt_SetAudio", "screen"));

@@ -24,10 +24,11 @@ public sealed class TestGame : IDisposable
 		Start();
 	}
 
-	/// <summary>Builds the start scene anew, as a new start of the game with the same PlayerPrefs.</summary>
+	/// <summary>Builds the start scene anew, as a new start of the game with the same PlayerPrefs (and no timers of an earlier run).</summary>
 	public void Start(string scene = "Advice")
 	{
 		Console.Reset();
+		UpGameDataControl.OnTimer.Clear();
 		Scenes.Register();
 		SceneManager.LoadScene(scene);
 		Console.Settle();
