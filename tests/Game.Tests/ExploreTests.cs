@@ -24,20 +24,20 @@ public class ExploreTests
         g.Do("click MM_ModeMsgBox(Clone)/bt_OK");
         g.WaitFor("队伍 1");
         g.Do("click MM_Unity(Clone)/bt_OK");
-        return g.WaitFor("MM_UsualScene(Clone)/tx_Name");
+        return g.WaitFor("MM_UsualScene(Clone)/tx_Name", "战斗胜利");
     }
 
-    // Plays stories (skip on, first option, outline) until the screen shows the text.
+    // Plays stories by clicking (options: the first) until the screen shows the text; returns every screen seen.
     static string Play(TestGame g, string until)
     {
         string seen = "";
-        for (int i = 0; i < 40 && !g.Screen.Contains(until); i++)
+        for (int i = 0; i < 60 && !seen.Contains(until); i++)
         {
             string s = g.Screen;
             seen += s;
-            g.Do(s.Contains("bt_Skip [Toggle] isOn=False") ? "click bt_Skip" : s.Contains("/Option") ? "click Option" : s.Contains("/OutLine") ? "click OutLine" : "wait 1");
+            g.Do(s.Contains("/Option") ? "click Option" : s.Contains("/OutLine") ? "click OutLine" : s.Contains("StoryStage(Clone) [Button]") ? "click StoryStage" : "wait 1");
         }
-        return seen + g.WaitFor(until);
+        return seen.Contains(until) ? seen : g.WaitFor(until);
     }
 
     [Fact]

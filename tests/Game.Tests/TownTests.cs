@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Reflection;
 using Xunit;
 
 /// <summary>Job 7 (town: floors, building) and job 8 (parties), played through the console; then the rules they rest on.</summary>
@@ -48,23 +47,23 @@ public class TownTests
 	public void BuildFromBlueprintOntoChosenPlotThenFinishByTime()
 	{
 		using TestGame g = Town();
-		g.Do("click MM_Build/bt_Build", "click Blueprint", "click MM_Unity/bt_OK");
+		g.Do("click MM_Build/bt_Build", "click Blueprint#3", "click MM_Unity/bt_OK");
 		string need = g.Screen;
 		Assert.Contains("MM_NeedMsgBox(Clone)/tx_Money [Text] \"100\"", need);
 		Assert.Contains("\"00:00:10\"", need);
 		Assert.Contains(Plot(8, "BK"), g.Do("click MM_NeedMsgBox/bt_OK", "screen"));
 		g.Do("click Plot8");
 		Building b = At(g, 1, 8);
-		Assert.Equal(5, b.building_id);
+		Assert.Equal(8, b.building_id);
 		Assert.Equal(2, b.status);
 		Assert.Equal(4900, P(g).profile.currency.gold);
-		Assert.Equal(0, P(g).Item(505).count);
+		Assert.Equal(0, P(g).Item(508).count);
 		Assert.Equal(2, P(g).parties.build[0].status);
-		Assert.Contains("炼魂炉落成", SkipStory(g));
-		g.WaitFor(Plot(8, "5_1"));
+		Assert.Contains("鱼跃池落成", SkipStory(g));
+		g.WaitFor(Plot(8, "8_1"));
 		Assert.Equal(1, b.status);
 		Assert.Equal(1, P(g).parties.build[0].status);
-		Assert.Contains("Plot8/Norm(Clone)/tx_Title [Text] \"炼魂炉\"", g.Do("click Plot8", "screen"));
+		Assert.Contains("Plot8/Norm(Clone)/tx_Title [Text] \"鱼跃池\"", g.Do("click Plot8", "screen"));
 	}
 
 	[Fact]
@@ -84,7 +83,7 @@ public class TownTests
 	}
 
 	[Fact]
-	public void HarvestCurrencyAndItems()
+	public void HarvestCurrencyAndItemsThenDismantle()
 	{
 		using TestGame g = Town();
 		Assert.Contains("\\n金币：", g.Do("click Plot4/bt_Gain", "screen"));
@@ -92,12 +91,6 @@ public class TownTests
 		Assert.Contains("小片鼠肉：", g.Do("click MsgBox/bt_OK", "click Plot5/bt_Gain", "screen"));
 		Assert.True(P(g).Item(101).count > 10);
 		Assert.DoesNotContain("Plot5/bt_Gain", g.Do("click MsgBox/bt_OK", "screen"));
-	}
-
-	[Fact]
-	public void Dismantle()
-	{
-		using TestGame g = Town();
 		Assert.Contains("确定要拆除此建筑吗", g.Do("click Plot5", "click Plot5/Norm/bt_Dismantle", "screen"));
 		Assert.Matches(Tree(5), g.Do("click MsgBox/bt_OK", "screen"));
 		Assert.Null(At(g, 1, 5));
@@ -161,6 +154,28 @@ public class TownTests
 		Assert.Equal(new[] { 0, 0, 0, 0 }, p2.units);
 		Assert.True(P(g).units.TrueForAll(u => u.unit_id != 10 || u.status == 1));
 		Assert.Contains("tx_HP [Text] \"0\"", g.Screen);
+	}
+
+	// The server's answer to a town or party request, as JSON.
+	static System.Text.Json.Nodes.JsonNode Ask(GameServer s, string path, object q) => System.Text.Json.JsonSerializer.SerializeToNode(
+		s.Handlers[path](System.Text.Json.JsonSerializer.SerializeToNode(q).AsObject(), s.State.Account("player")), GameServer.Json);
+
+	[Fact]
+	public void ServerRefusals()
+	{
+		GameServer s = new GameServer();
+		Assert.Equal("该位置不能建筑", (string)Ask(s, "/game/building/build", new { building_id = 5, party_id = 1, floor = 1, pos = 4 })["message"]);
+		Assert.Equal("没有该建筑的图纸", (string)Ask(s, "/game/building/build", new { building_id = 9, party_id = 1, floor = 1, pos = 8 })["message"]);
+		Assert.Equal("该队伍并未指派队长", (string)Ask(s, "/game/building/info", new { building_id = 5, level = 1, party_id = 2 })["message"]);
+		Assert.Equal("暂无可收获的产出", (string)Ask(s, "/game/building/harvest", new { player_building_id = 3 })["message"]);
+		Assert.Equal("建筑已完成", (string)Ask(s, "/game/building/build/finish", new { player_building_id = 4, fast = 1 })["message"]);
+		Assert.Equal("请先设置队长！", (string)Ask(s, "/game/party/change", new { party_type = 2, party_id = 2, position = 2, player_unit_id = 3 })["message"]);
+		Assert.Equal(1, (int)Ask(s, "/game/party/change", new { party_type = 2, party_id = 1, position = 2, player_unit_id = 3 })["status"]);
+		Assert.Equal("队长不能离队", (string)Ask(s, "/game/party/change", new { party_type = 2, party_id = 1, position = 1, player_unit_id = 0 })["message"]);
+		Assert.Equal("该角色不能加入队伍", (string)Ask(s, "/game/party/change", new { party_type = 2, party_id = 1, position = 3, player_unit_id = 1 })["message"]);
+		Assert.Equal(1, (int)Ask(s, "/game/building/floor/upgrade", new { party_id = 1 })["status"]);
+		Assert.Equal("队伍在工作中", (string)Ask(s, "/game/party/empty", new { party_type = 2, party_id = 1 })["message"]);
+		Assert.Equal("拓荒尚未完成", (string)Ask(s, "/game/building/floor/finish", new { fast = 0 })["message"]);
 	}
 
 	[Fact]

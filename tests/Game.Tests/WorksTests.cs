@@ -22,12 +22,16 @@ public class WorksTests
     static Building B(TestGame g, int kind) => P(g).town.buildings.First(b => b.building_id == kind);
     static string Plot(TestGame g, int kind) => "Plot" + B(g, kind).pos;
 
-    // Clicks through stories (the first option where there is one) until the screen shows the text.
+    // Clicks through stories (the first option where there is one) until the screen shows the text and no story.
     static string Play(TestGame g, string until)
     {
-        for (int i = 0; i < 30 && !g.Screen.Contains(until); i++)
+        string seen = "";
+        for (int i = 0; i < 30 && !(g.Screen.Contains(until) && !g.Screen.Contains("StoryStage(Clone) [Button]")); i++)
+        {
+            seen += g.Screen;
             g.Do(g.Screen.Contains("/Option") ? "click Option" : g.Screen.Contains("StoryStage(Clone) [Button]") ? "click StoryStage" : "wait 1");
-        return g.WaitFor(until);
+        }
+        return seen + g.WaitFor(until);
     }
 
     [Fact]
@@ -57,7 +61,7 @@ public class WorksTests
         Assert.Equal(2, B(g, 2).status);
         g.WaitFor(plot + "/bt_Gain");
         g.Do("click " + plot + "/bt_Gain");
-        g.WaitFor("你、你好……我是耳鼠");
+        Assert.Contains("你、你好……我是耳鼠", Play(g, "GO_Spine/002(Clone)"));
         Assert.Equal(5, P(g).units.Count);
         Assert.Equal(10, P(g).units.Last().unit_id);
         Assert.Equal(2, P(g).Item(151).count);
@@ -102,7 +106,7 @@ public class WorksTests
         using var g = Open();
         g.WaitFor("002(Clone)/Tip(Clone)");
         g.Do("click 002/Tip");
-        Play(g, "新的妖怪加入了城镇");
+        Assert.Contains("原来是一只迷路的耳鼠", Play(g, "新的妖怪加入了城镇"));
         Assert.Null(B(g, 3).ext.run_event);
         Assert.Equal(10, P(g).units.Last().unit_id);
         Assert.Contains(g.Server.Requests, r => r.EndsWith("/game/building/event/response"));
