@@ -1,5 +1,4 @@
 // Stand-in for the game server's town buildings at work: cornucopia gift, vortex fishing, smelter cooking, drill ground training, building events.
-using System;
 using System.Linq;
 using System.Text.Json;
 using System.Text.Json.Nodes;

@@ -5,7 +5,6 @@ public class ExploreTests
 {
     static TestGame Open(System.Action<PlayerState> setup = null)
     {
-        MM_Usual.MapID = 0; // the map window remembers its map for the whole run
         var g = new TestGame();
         setup?.Invoke(g.Server.State.Account("player").player);
         g.Login("player", "player123");

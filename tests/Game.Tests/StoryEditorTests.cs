@@ -18,7 +18,6 @@ public class StoryEditorTests
         Directory.CreateDirectory(Dir);
         using HttpClient http = new HttpClient(new HttpClientHandler { Proxy = new WebProxy("http://127.0.0.1:" + g.Server.Port) });
         File.WriteAllBytes(Dir + "Live2D.assetbundle", http.GetByteArrayAsync("http://res.game.example/beta/Live2D.assetbundle").Result);
-        StoryStage.IsPlay = false;
         g.Start("StoryEditor");
     }
 

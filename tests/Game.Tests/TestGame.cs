@@ -24,11 +24,14 @@ public sealed class TestGame : IDisposable
 		Start();
 	}
 
-	/// <summary>Builds the start scene anew, as a new start of the game with the same PlayerPrefs (and no timers of an earlier run).</summary>
+	/// <summary>Builds the start scene anew, as a new start of the game with the same PlayerPrefs (and none of an earlier run's timers, story or map).</summary>
 	public void Start(string scene = "Advice")
 	{
 		Console.Reset();
 		UpGameDataControl.OnTimer.Clear();
+		StoryStage.IsPlay = false;
+		LoadScene.IsShow = false;
+		MM_Usual.MapID = 0;
 		Scenes.Register();
 		SceneManager.LoadScene(scene);
 		Console.Settle();

@@ -105,7 +105,7 @@ public class WorksTests
     {
         using var g = Open();
         g.WaitFor("002(Clone)/Tip(Clone)");
-        g.Do("click 002/Tip");
+        Assert.DoesNotContain("refused", g.Do("click 002/Tip"));
         Assert.Contains("原来是一只迷路的耳鼠", Play(g, "新的妖怪加入了城镇"));
         Assert.Null(B(g, 3).ext.run_event);
         Assert.Equal(10, P(g).units.Last().unit_id);
