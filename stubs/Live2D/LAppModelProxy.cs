@@ -42,14 +42,12 @@ public class LAppModel
 
     public void SetExpression(string name) { Expression = name; }
 
-    /// <summary>Loads the sound of one motion into preloadingAudioList.</summary>
     public void PreloadingAudio(string motion, int index)
     {
         if (motionSounds.TryGetValue(motion, out List<string> sounds) && index < sounds.Count && sounds[index] != null)
             preloadingAudioList.Add(motion + "_" + index, FileManager.LoadAssetsSound(Path.GetDirectoryName(proxy.path) + "/" + sounds[index]));
     }
 
-    /// <summary>Loads the sounds of every motion.</summary>
     public void StartPreloadingAudio()
     {
         foreach (KeyValuePair<string, List<string>> group in motionSounds)

@@ -18,7 +18,7 @@ namespace Spine
 
     public class AnimationState
     {
-        public const float EntryDuration = 1f;
+        const float EntryDuration = 1f;
         public delegate void CompleteDelegate(AnimationState state, int trackIndex, int loopCount);
         public event CompleteDelegate Complete;
         readonly SortedDictionary<int, List<TrackEntry>> tracks = new SortedDictionary<int, List<TrackEntry>>();
@@ -43,7 +43,6 @@ namespace Spine
             tracks.Remove(trackIndex);
         }
 
-        /// <summary>The entry playing on a track, or null.</summary>
         public TrackEntry GetCurrent(int trackIndex)
         {
             return tracks.TryGetValue(trackIndex, out List<TrackEntry> queue) && queue.Count > 0 ? queue[0] : null;

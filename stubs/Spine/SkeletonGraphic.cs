@@ -5,7 +5,7 @@ using UnityEngine.UI;
 
 namespace Spine.Unity
 {
-    public class SkeletonGraphic : MaskableGraphic
+    public class SkeletonGraphic : Graphic
     {
         readonly AnimationState state = new AnimationState();
         readonly Skeleton skeleton = new Skeleton();

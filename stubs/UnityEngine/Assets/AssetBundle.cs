@@ -46,10 +46,9 @@ namespace UnityEngine
             return m_Names.Find(n => n == name || n == name + Path.GetExtension(n)) ?? m_Names.Find(n => Path.GetFileName(n) == name) ?? m_Names.Find(n => Path.GetFileNameWithoutExtension(n) == name);
         }
 
-        public Object LoadAsset(string name) => LoadAsset(name, typeof(Object));
-        public T LoadAsset<T>(string name) where T : Object => LoadAsset(name, typeof(T)) as T;
+        public T LoadAsset<T>(string name) where T : Object => LoadAsset(name) as T;
 
-        public Object LoadAsset(string name, Type type)
+        public Object LoadAsset(string name)
         {
             var n = Find(name);
             if (n == null)
@@ -60,7 +59,7 @@ namespace UnityEngine
             {
                 m_Loaded[n] = o = Resources.Build(m_Paths[n], n, () => m_Data[n], this, m_Loaded);
             }
-            return type.IsInstanceOfType(o) ? o : null;
+            return o;
         }
 
         public Object mainAsset => m_Names.Find(n => n.EndsWith(".prefab")) is string n ? LoadAsset(n) : null;

@@ -7,23 +7,17 @@ namespace UnityEngine
     {
         internal int m_Width = 1, m_Height = 1;
 
-        public virtual int width => m_Width;
-        public virtual int height => m_Height;
+        public int width => m_Width;
+        public int height => m_Height;
     }
 
     public sealed class Texture2D : Texture
     {
-        public Texture2D(int width, int height)
-        {
-            m_Width = width;
-            m_Height = height;
-        }
-
-        // A texture named name; its size comes from the PNG header when png holds one.
+        // A texture named name; its size comes from the PNG header.
         internal static Texture2D FromPng(string name, byte[] png)
         {
-            var t = new Texture2D(1, 1) { name = name };
-            if (png != null && png.Length >= 24 && png[1] == 'P' && png[2] == 'N' && png[3] == 'G')
+            var t = new Texture2D { name = name };
+            if (png.Length >= 24 && png[1] == 'P' && png[2] == 'N' && png[3] == 'G')
             {
                 t.m_Width = png[16] << 24 | png[17] << 16 | png[18] << 8 | png[19];
                 t.m_Height = png[20] << 24 | png[21] << 16 | png[22] << 8 | png[23];
@@ -43,36 +37,25 @@ namespace UnityEngine
 
     public sealed class Sprite : Object
     {
-        public Texture2D texture { get; private set; }
-        public Rect rect { get; private set; }
-
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
-        {
-            return new Sprite { texture = texture, rect = rect, name = texture != null ? texture.name : "" };
-        }
-
-        internal static Sprite Placeholder(string name) => new Sprite { texture = new Texture2D(1, 1) { name = name }, rect = new Rect(0, 0, 1, 1), name = name };
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => new Sprite { name = texture != null ? texture.name : "" };
     }
 
     public sealed class AudioClip : Object
     {
-        internal float m_Length;
-
-        public float length => m_Length;
     }
 
     public class TextAsset : Object
     {
-        readonly byte[] m_Bytes;
-
         internal TextAsset(string name, byte[] bytes)
         {
             this.name = name;
-            m_Bytes = bytes;
+            text = Decode(bytes);
         }
 
-        public byte[] bytes => m_Bytes;
-        public string text => Encoding.UTF8.GetString(m_Bytes).TrimStart('\uFEFF');
+        public string text { get; }
         public override string ToString() => text;
+
+        // UTF-8 text without a byte order mark.
+        internal static string Decode(byte[] bytes) => Encoding.UTF8.GetString(bytes).TrimStart('\uFEFF');
     }
 }

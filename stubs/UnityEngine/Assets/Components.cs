@@ -9,19 +9,11 @@ namespace UnityEngine
     {
         public AudioClip clip;
         public float volume = 1f;
-        public bool loop;
-        [NonSerialized] bool m_Playing;
-        [NonSerialized] float m_Start;
 
-        public bool isPlaying => m_Playing && clip != null && (loop || Time.realtimeSinceStartup - m_Start < clip.length);
-
-        public void Play()
-        {
-            m_Playing = true;
-            m_Start = Time.realtimeSinceStartup;
-        }
-
-        public void Stop() => m_Playing = false;
+        // Every clip is a placeholder of no length: it has ended as soon as it plays.
+        public bool isPlaying => false;
+        public void Play() { }
+        public void Stop() { }
     }
 
     public sealed class Camera : Behaviour
@@ -84,9 +76,7 @@ namespace UnityEngine
             e.onTrue = At(0);
             e.onFalse = At(1);
             e.start = a.Count > 2 && a[2].ValueKind == JsonValueKind.True;
-            m_Events.RemoveAll(x => x.name == parameter);
             m_Events.Add(e);
-            m_Values = null;
         }
 
         internal override void OnEngineAwake()

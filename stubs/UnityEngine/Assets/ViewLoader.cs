@@ -1,6 +1,5 @@
 // Stand-in for Unity's prefab loading: builds asset GameObject trees from the JSON views described in DESIGN.md section 5.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
 using System.Text.Json;
@@ -18,8 +17,6 @@ namespace UnityEngine
             public Dictionary<string, Object> built;
             public List<(Component c, JsonElement fields, int depth)> pending = new List<(Component, JsonElement, int)>();
         }
-
-        public static GameObject Load(string resourcePath) => Resources.Load(resourcePath) as GameObject;
 
         // Creates every object and component first, then sets fields, so paths and views that refer back resolve.
         internal static GameObject Build(string key, JsonElement view, AssetBundle bundle, Dictionary<string, Object> built)
@@ -80,10 +77,6 @@ namespace UnityEngine
                 }
                 return;
             }
-            if (obj && p.c is Behaviour b && f.TryGetProperty("enabled", out var en))
-            {
-                b.enabled = en.ValueKind != JsonValueKind.False;
-            }
             foreach (var fi in JsonUtility.Fields(p.c.GetType()))
             {
                 var t = fi.FieldType;
@@ -109,20 +102,9 @@ namespace UnityEngine
         static object Value(JsonElement v, Type t, object cur, Ctx ctx)
         {
             var e = JsonUtility.Elem(t);
-            if (e != null && (IsRef(e) || typeof(Object).IsAssignableFrom(e)) && v.ValueKind == JsonValueKind.Array)
+            if (e != null && typeof(Object).IsAssignableFrom(e) && v.ValueKind == JsonValueKind.Array)
             {
-                var list = (IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(e));
-                foreach (var item in v.EnumerateArray())
-                {
-                    list.Add(Value(item, e, null, ctx));
-                }
-                if (!t.IsArray)
-                {
-                    return list;
-                }
-                var arr = Array.CreateInstance(e, list.Count);
-                list.CopyTo(arr, 0);
-                return arr;
+                return JsonUtility.Seq(v, t, e, item => Value(item, e, null, ctx));
             }
             if (v.ValueKind == JsonValueKind.Null && !t.IsValueType)
             {
@@ -135,11 +117,11 @@ namespace UnityEngine
             }
             if (t == typeof(Sprite))
             {
-                return Sprite.Placeholder(v.GetString());
+                return new Sprite { name = v.GetString() };
             }
             if (t == typeof(Texture2D) || t == typeof(Texture))
             {
-                return Texture2D.FromPng(v.GetString(), null);
+                return new Texture2D { name = v.GetString() };
             }
             if (t == typeof(AudioClip))
             {

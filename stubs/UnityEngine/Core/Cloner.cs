@@ -2,7 +2,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Reflection;
 using System.Runtime.CompilerServices;
 
 namespace UnityEngine
@@ -10,23 +9,15 @@ namespace UnityEngine
     internal static class Cloner
     {
         static readonly object Skip = new object();
-        const BindingFlags Fields = BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
 
         internal static Object Clone(Object original)
         {
             if (original is null) throw new ArgumentException("The Object you want to instantiate is null.");
-            var go = original as GameObject ?? (original as Component)?.gameObject;
-            if (go == null)
-            {
-                var o = original.CloneShallow();
-                o.m_Destroyed = false;
-                o.name = original.name + "(Clone)";
-                return o;
-            }
+            var go = original as GameObject ?? ((Component)original).gameObject;
             var map = new Dictionary<Object, Object>();
             var root = Copy(go, null, map);
             foreach (var p in map)
-                if (p.Key is Component) CopyFields(p.Key, p.Value, typeof(Component), map, 0);
+                if (p.Key is Component) CopyFields(p.Key, p.Value, map, 0);
             root.m_Name = go.m_Name + "(Clone)";
             root.transform.SetScene(true);
             Engine.roots.Add(root.transform);
@@ -56,16 +47,13 @@ namespace UnityEngine
             return n;
         }
 
-        static void CopyFields(object src, object dst, Type stop, Dictionary<Object, Object> map, int depth)
+        static void CopyFields(object src, object dst, Dictionary<Object, Object> map, int depth)
         {
-            for (var t = src.GetType(); t != null && t != stop; t = t.BaseType)
-                foreach (var f in t.GetFields(Fields))
-                {
-                    if (!(f.IsPublic || f.IsDefined(typeof(SerializeField))) || f.IsNotSerialized || f.IsInitOnly
-                        || typeof(Delegate).IsAssignableFrom(f.FieldType)) continue;
-                    var v = Value(f.GetValue(src), map, depth);
-                    if (v != Skip) f.SetValue(dst, v);
-                }
+            foreach (var f in JsonUtility.Fields(src.GetType()))
+            {
+                var v = Value(f.GetValue(src), map, depth);
+                if (v != Skip) f.SetValue(dst, v);
+            }
         }
 
         // The clone of a serialized value: hierarchy references remapped, plain serializable values copied, Skip if not serialized.
@@ -94,7 +82,7 @@ namespace UnityEngine
             object n;
             try { n = Activator.CreateInstance(t, true); }
             catch (MissingMethodException) { n = RuntimeHelpers.GetUninitializedObject(t); }
-            CopyFields(v, n, typeof(object), map, depth + 1);
+            CopyFields(v, n, map, depth + 1);
             return n;
         }
 

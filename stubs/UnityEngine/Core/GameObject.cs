@@ -87,19 +87,6 @@ namespace UnityEngine
             return l.ToArray();
         }
 
-        public T GetComponentInChildren<T>(bool includeInactive = false)
-        {
-            var r = GetComponent<T>();
-            if (r != null) return r;
-            foreach (var ch in m_Transform.m_Children)
-            {
-                if (!includeInactive && !ch.gameObject.m_Active) continue;
-                r = ch.gameObject.GetComponentInChildren<T>(includeInactive);
-                if (r != null) return r;
-            }
-            return default(T);
-        }
-
         internal void SendMessageToBehaviours(string method)
         {
             foreach (var c in m_Components.ToArray()) if (c is MonoBehaviour b && !b.m_Destroyed) Engine.Call(b, method);

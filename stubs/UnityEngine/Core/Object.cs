@@ -21,8 +21,6 @@ namespace UnityEngine
 
         public static implicit operator bool(Object o) { return !(o is null) && !o.m_Destroyed; }
 
-        internal Object CloneShallow() { return (Object)MemberwiseClone(); }
-
         public override string ToString() { return name + " (" + GetType().FullName + ")"; }
 
         public static Object Instantiate(Object original) { return Cloner.Clone(original); }

@@ -11,9 +11,9 @@ namespace UnityEngine
         public static float realtimeSinceStartup { get { return Engine.Now; } }
     }
 
-    public enum KeyCode { None = 0, Escape = 27, BackQuote = 96, Home = 278 }
+    public enum KeyCode { Escape = 27, BackQuote = 96, Home = 278 }
 
-    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+    public enum TouchPhase { Began }
 
     public struct Touch
     {
@@ -39,7 +39,7 @@ namespace UnityEngine
 
     public enum RuntimePlatform { WindowsPlayer = 2, IPhonePlayer = 8, Android = 11 }
 
-    public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
+    public enum NetworkReachability { ReachableViaLocalAreaNetwork = 2 }
 
     public static class Application
     {

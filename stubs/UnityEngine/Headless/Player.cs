@@ -21,11 +21,13 @@ namespace UnityEngine.Headless
 
         public static void RegisterScene(string name, Action build) { SceneManager.builders[name] = build; }
 
-        internal static void Print(string text)
+        internal static void Print(string text) { Write(text + "\n"); }
+
+        static void Write(string text)
         {
-            s_Output.WriteLine(text);
+            s_Output.Write(text);
             s_Output.Flush();
-            s_Capture?.AppendLine(text);
+            s_Capture?.Append(text);
         }
 
         // Reads one command a line until the input ends or the game quits.
@@ -58,7 +60,6 @@ namespace UnityEngine.Headless
             string cmd = sp < 0 ? line : line.Substring(0, sp), rest = sp < 0 ? "" : line.Substring(sp + 1);
             GameObject go;
             string[] a = rest.Trim().Split(' ');
-            string tail = a.Length > 2 ? string.Join(" ", a, 0, a.Length - 2) : null;
             switch (cmd)
             {
                 case "click":
@@ -88,7 +89,7 @@ namespace UnityEngine.Headless
                     s.value = float.Parse(a[a.Length - 1], CultureInfo.InvariantCulture);
                     break;
                 case "drag":
-                    if (tail == null || (go = Target(tail)) == null) return;
+                    if (a.Length < 3 || (go = Target(string.Join(" ", a, 0, a.Length - 2))) == null) return;
                     var e = new PointerEventData { position = Input.mousePosition, delta = new Vector2(float.Parse(a[a.Length - 2], CultureInfo.InvariantCulture), float.Parse(a[a.Length - 1], CultureInfo.InvariantCulture)) };
                     foreach (var h in go.GetComponents<IDragHandler>()) h.OnDrag(e);
                     foreach (var h in go.GetComponents<IEndDragHandler>()) h.OnEndDrag(e);
@@ -102,10 +103,7 @@ namespace UnityEngine.Headless
                     RunFrames(float.Parse(rest, CultureInfo.InvariantCulture));
                     return;
                 case "screen":
-                    var scr = Screen();
-                    s_Output.Write(scr);
-                    s_Output.Flush();
-                    s_Capture?.Append(scr);
+                    Write(Screen());
                     return;
                 case "quit":
                     Engine.quit = true;

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Net.Http;
-using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 
@@ -57,12 +56,12 @@ namespace UnityEngine
             m_Done = true;
         }
 
-        public string url { get; }
+        readonly string url;
         public bool isDone => m_Done;
         public float progress => m_Done ? 1f : m_Progress;
         public string error => m_Done ? m_Error : null;
         public byte[] bytes => m_Done ? m_Bytes ?? new byte[0] : new byte[0];
-        public string text => Encoding.UTF8.GetString(bytes).TrimStart('\uFEFF');
+        public string text => TextAsset.Decode(bytes);
         public override bool keepWaiting => !m_Done;
 
         public AssetBundle assetBundle

@@ -16,39 +16,35 @@ namespace UnityEngine
     {
         const int MaxDepth = 10;
 
-        public static string ToJson(object obj) => ToJson(obj, false);
-
-        public static string ToJson(object obj, bool prettyPrint)
+        public static string ToJson(object obj)
         {
             if (obj == null)
             {
                 return "";
             }
             var ms = new MemoryStream();
-            using (var w = new Utf8JsonWriter(ms, new JsonWriterOptions { Indented = prettyPrint, Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping }))
+            using (var w = new Utf8JsonWriter(ms, new JsonWriterOptions { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping }))
             {
                 WriteObject(w, obj, obj.GetType(), 0);
             }
             return Encoding.UTF8.GetString(ms.ToArray());
         }
 
-        public static T FromJson<T>(string json) => (T)FromJson(json, typeof(T));
-
-        public static object FromJson(string json, Type type)
+        public static T FromJson<T>(string json)
         {
             if (string.IsNullOrEmpty(json))
             {
-                return null;
+                return default;
             }
             using var doc = JsonDocument.Parse(json);
-            return ReadValue(doc.RootElement, type, null, 0);
+            return (T)ReadValue(doc.RootElement, typeof(T), null, 0);
         }
 
-        // Serialized fields in declaration order, base class first (stops below the engine's component base classes).
+        // Serialized fields (public or [SerializeField]; not [NonSerialized], readonly or delegates), base class first.
         internal static IEnumerable<FieldInfo> Fields(Type t)
         {
             var chain = new List<Type>();
-            for (; t != null && t != typeof(object) && !t.IsAssignableFrom(typeof(MonoBehaviour)); t = t.BaseType)
+            for (; t != null && t != typeof(object); t = t.BaseType)
             {
                 chain.Insert(0, t);
             }
@@ -74,6 +70,26 @@ namespace UnityEngine
         {
             var e = Elem(t);
             return e != null ? Elem(e) == null && (Plain(e) || IsClass(e)) : Plain(t) || IsClass(t);
+        }
+
+        // A list or array of type t (element type e) read item by item from a JSON array.
+        internal static object Seq(JsonElement j, Type t, Type e, Func<JsonElement, object> read)
+        {
+            var list = (IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(e));
+            if (j.ValueKind == JsonValueKind.Array)
+            {
+                foreach (var item in j.EnumerateArray())
+                {
+                    list.Add(read(item));
+                }
+            }
+            if (!t.IsArray)
+            {
+                return list;
+            }
+            var arr = Array.CreateInstance(e, list.Count);
+            list.CopyTo(arr, 0);
+            return arr;
         }
 
         internal static object Create(Type t)
@@ -175,21 +191,7 @@ namespace UnityEngine
             }
             if (e != null)
             {
-                var list = (IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(e));
-                if (k == JsonValueKind.Array)
-                {
-                    foreach (var item in j.EnumerateArray())
-                    {
-                        list.Add(ReadValue(item, e, e == typeof(string) ? "" : Plain(e) ? Activator.CreateInstance(e) : null, depth + 1));
-                    }
-                }
-                if (!t.IsArray)
-                {
-                    return list;
-                }
-                var arr = Array.CreateInstance(e, list.Count);
-                list.CopyTo(arr, 0);
-                return arr;
+                return Seq(j, t, e, item => ReadValue(item, e, e == typeof(string) ? "" : Plain(e) ? Activator.CreateInstance(e) : null, depth + 1));
             }
             if (depth > MaxDepth)
             {
