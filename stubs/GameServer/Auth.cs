@@ -32,7 +32,7 @@ public partial class GameServer
             string name = Str(q, "username"), password = Str(q, "password");
             if (!ValidUser(name, password)) return Refuse("用户名或密码格式错误");
             if (State.Account(name) != null) return Refuse("用户名已被注册");
-            State.accounts.Add(new Account { username = name, password = password, client_id = Str(q, "client_id") });
+            State.accounts.Add(new Account { username = name, password = password });
             return new { status = 1 };
         });
         Open("/auth/login", Login);
@@ -57,9 +57,7 @@ public partial class GameServer
         if (a == null || (password != "" ? a.password != password : auto == "" || a.auto_token != auto))
             return Refuse(password != "" || auto == "" ? "用户名或密码错误" : "自动登录已失效，请重新登录");
         a.access_token = NewToken();
-        if (password != "") a.auto_token = NewToken();
-        a.client_id = Str(q, "client_id");
-        return new { status = 1, access_token = a.access_token, auto_token = a.auto_token };
+        return new { status = 1, access_token = a.access_token, auto_token = password != "" ? a.auto_token = NewToken() : null };
     }
 
     /// <summary>The register rule of Asset.CheckUser: name 3+, password 6+, letters and digits only.</summary>

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
-using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Text;
 using System.Text.Encodings.Web;
@@ -22,14 +21,12 @@ public partial class GameServer
         IncludeFields = true,
         DefaultIgnoreCondition = JsonIgnoreCondition.WhenWritingNull,
         Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping,
-        ReadCommentHandling = JsonCommentHandling.Skip,
-        AllowTrailingCommas = true,
         TypeInfoResolver = new DefaultJsonTypeInfoResolver { Modifiers = { Shape } },
     };
 
     /// <summary>Answers by path: (request, signed-in account or null for open paths) → answer object.</summary>
     public readonly Dictionary<string, Func<JsonObject, Account, object>> Handlers = new Dictionary<string, Func<JsonObject, Account, object>>();
-    public readonly HashSet<string> OpenPaths = new HashSet<string>();
+    readonly HashSet<string> OpenPaths = new HashSet<string>();
     /// <summary>Paths asked so far ("host/path"), for tests.</summary>
     public readonly List<string> Requests = new List<string>();
     public State State;
@@ -47,8 +44,7 @@ public partial class GameServer
         State = State.Load(seedPath ?? Path.Combine(AppContext.BaseDirectory, "seed.json"), Now);
         if (version != null) Version = Array.ConvertAll(version.Split('.'), int.Parse);
         ContentDir = contentDir ?? Path.Combine(AppContext.BaseDirectory, "Assets", "Resources");
-        foreach (var m in typeof(GameServer).GetMethods(BindingFlags.Instance | BindingFlags.NonPublic))
-            if (m.Name.StartsWith("Register") && m.GetParameters().Length == 0) m.Invoke(this, null);
+        RegisterAuth(); RegisterGame(); RegisterUnits(); RegisterBuilding(); RegisterWorks(); RegisterExplore(); RegisterInbox();
     }
 
     public static GameServer Start(int port = 0, string seedPath = null, string version = null, string contentDir = null)
@@ -68,24 +64,15 @@ public partial class GameServer
             t.Stop();
         }
         Port = port;
-        try
-        {
-            listener = new HttpListener();
-            listener.Prefixes.Add("http://*:" + port + "/");
-            listener.Start();
-        }
-        catch (HttpListenerException)
-        {
-            listener = new HttpListener();
-            listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
-            listener.Start();
-        }
+        listener = new HttpListener();
+        listener.Prefixes.Add("http://*:" + port + "/");
+        listener.Start();
         new Thread(Loop) { IsBackground = true, Name = "GameServer" }.Start();
     }
 
     public void Stop()
     {
-        try { listener?.Close(); } catch (ObjectDisposedException) { }
+        listener?.Close();
     }
 
     void Loop()
@@ -147,9 +134,9 @@ public partial class GameServer
     }
 
     /// <summary>Registers a game endpoint: only a signed-in account with a player reaches it.</summary>
-    protected void On(string path, Func<JsonObject, Account, object> h) => Handlers.Add(path, h);
+    void On(string path, Func<JsonObject, PlayerState, object> h) => Handlers.Add(path, (q, a) => h(q, a.player));
     /// <summary>Registers an endpoint that needs no session (sign-in).</summary>
-    protected void Open(string path, Func<JsonObject, object> h)
+    void Open(string path, Func<JsonObject, object> h)
     {
         Handlers.Add(path, (q, a) => h(q));
         OpenPaths.Add(path);

@@ -6,7 +6,7 @@ using System.Text.Json.Nodes;
 
 public class Account
 {
-    public string username, password, access_token = "", auto_token = "", client_id = "";
+    public string username, password, access_token = "", auto_token = "";
     /// <summary>The player on server 0; null = not activated.</summary>
     public PlayerState player;
 }
@@ -29,9 +29,25 @@ public class PlayerState
     public List<StoryEvent> stories = new List<StoryEvent>();
 
     public GameUnit Unit(int playerUnitId) => units.Find(u => u.player_unit_id == playerUnitId);
-    public Building Building(int playerBuildingId) => town.buildings == null ? null : System.Array.Find(town.buildings, b => b.player_building_id == playerBuildingId);
+    public Building Building(int playerBuildingId) => System.Array.Find(town.buildings, b => b.player_building_id == playerBuildingId);
     public GameUsableStage Stage(int stageId) => stages.Find(s => s.stage_id == stageId);
     public GameItem Item(int itemId) => items.Find(i => i.item_id == itemId);
+    /// <summary>A party by type (1 normal, 2 build) and 1-based number; null when there is none.</summary>
+    public Party Party(int type, int no)
+    {
+        var list = type == 1 ? parties.normal : parties.build;
+        return no >= 1 && no <= list.Length ? list[no - 1] : null;
+    }
+    /// <summary>The purse of a currency: 0 gold, 1 soul, 2 jade.</summary>
+    public ref int Coin(int currency) => ref currency == 0 ? ref profile.currency.gold : ref currency == 1 ? ref profile.currency.soul : ref profile.currency.jade;
+
+    /// <summary>Adds items; a new kind gets its pack type from its id (1-99 gift, x01-x50 food, x51-x99 bait, 5xx blueprint, 1000+ debris).</summary>
+    public void Add(int itemId, int count)
+    {
+        var item = Item(itemId);
+        if (item == null) items.Add(item = new GameItem(itemId, 0) { type = itemId < 100 ? 2 : itemId >= 1000 ? 5 : itemId / 100 == 5 ? 4 : itemId % 100 > 50 ? 3 : 1 });
+        item.count += count;
+    }
 }
 
 public class State
@@ -44,7 +60,7 @@ public class State
     public GameStageMapDefineStages[] define_stages;
     /// <summary>Fixed numbers the write endpoints use (costs, times, yields, tables).</summary>
     public JsonObject rules = new JsonObject();
-    /// <summary>Last id handed out (players, units, buildings, mails, stories).</summary>
+    /// <summary>Last id handed out (units, buildings).</summary>
     public int last_id = 1000;
 
     public int NewId() => ++last_id;
@@ -59,23 +75,12 @@ public class State
         {
             var p = a.player;
             if (p == null) continue;
-            foreach (var u in p.units) { u.created_at += now; u.updated_at += now; u.finished_at += now; }
+            foreach (var u in p.units) u.finished_at += now;
             foreach (var m in p.mails) m.time += now;
-            foreach (var st in p.stages)
-            {
-                st.started_at += now;
-                st.finished_at += now;
-                if (st.ext != null) st.ext.event_time += now;
-            }
-            if (p.town == null) continue;
-            p.town.info.finished_time += now;
             foreach (var b in p.town.buildings)
             {
-                b.finished_time += now;
                 b.last_collected_time += now;
-                if (b.ext == null) continue;
-                b.ext.event_time += now;
-                b.ext.finished_at += now;
+                if (b.ext != null) b.ext.event_time += now;
             }
         }
         return s;

@@ -1,13 +1,23 @@
-// Stand-in for the game server's unit endpoints: list, lock, dismiss, evolve, gift, mascot; and the party read.
+// Stand-in for the game server's units and parties: list, lock, dismiss, evolve, gift, mascot; members in and out (the captain sits in place 1), dissolve.
 using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text.Json.Nodes;
 
 public partial class GameServer
 {
+    /// <summary>Registers an endpoint about one of the player's units (player_unit_id in the request).</summary>
+    void OnUnit(string path, Func<JsonObject, PlayerState, GameUnit, object> h) => On(path, (q, p) =>
+        p.Unit(Int(q, "player_unit_id")) is GameUnit u ? h(q, p, u) : Refuse("角色不存在"));
+
+    static string EvolveRefusal(GameUnit u) =>
+        u.evo_step != 0 ? u.name + "已经进化过了" : u.level < u.max_level ? u.name + "需要达到" + u.max_level + "级才能进化" : null;
+
     void RegisterUnits()
     {
-        On("/game/unit", (q, a) => new { status = 1, units = a.player.units });
+        On("/game/unit", (q, p) => new { status = 1, p.units });
         // UGD_GameParty takes the whole unit list from `unita` along with the parties.
-        On("/game/party", (q, a) => new { status = 1, parties = a.player.parties, unita = a.player.units });
+        On("/game/party", (q, p) => new { status = 1, p.parties, unita = p.units });
         // is_locked: 0 free, 1 locked by the player, 2 the mascot (can't be unlocked).
         OnUnit("/game/unit/lock", (q, p, u) =>
         {
@@ -29,13 +39,11 @@ public partial class GameServer
         });
         OnUnit("/game/unit/upgrade", (q, p, u) =>
         {
-            string why = EvolveRefusal(u);
-            if (why != null) return Refuse(why);
+            if (EvolveRefusal(u) is string why) return Refuse(why);
             // Evolving: the adult form, its level cap doubled, every stat up by half.
             u.evo_step = 1;
             u.max_level *= 2;
             u.hp += u.hp / 2; u.atkp += u.atkp / 2; u.defp += u.defp / 2; u.mdefp += u.mdefp / 2; u.spd += u.spd / 2; u.buildp += u.buildp / 2;
-            u.updated_at = Now;
             return new { status = 1, single_unit = u };
         });
         OnUnit("/game/unit/gift", (q, p, u) =>
@@ -60,15 +68,47 @@ public partial class GameServer
             u.is_locked = 2;
             return new { status = 1, kanban = u };
         });
+        On("/game/party/change", (q, p) =>
+        {
+            var party = p.Party(Int(q, "party_type"), Int(q, "party_id"));
+            int pos = Int(q, "position") - 1, id = Int(q, "player_unit_id");
+            if (party == null || pos < 0 || pos >= party.units.Length) return Refuse("队伍不存在");
+            if (party.status != 1) return Refuse("队伍在工作中");
+            var changed = new List<GameUnit>();
+            int old = party.units[pos];
+            if (id == 0)
+            {
+                if (old == 0) return Refuse("该位置没有队员");
+                if (pos == 0 && party.units.Skip(1).Any(x => x != 0)) return Refuse("队长不能离队");
+            }
+            else
+            {
+                var u = p.Unit(id);
+                if (u == null || u.status != 1) return Refuse("该角色不能加入队伍");
+                if (pos > 0 && party.units[0] == 0) return Refuse("请先设置队长！");
+                u.status = 2;
+                changed.Add(u);
+            }
+            if (old != 0) changed.Add(Leave(p, old));
+            party.units[pos] = id;
+            return new { status = 1, unit = changed, party };
+        });
+        On("/game/party/empty", (q, p) =>
+        {
+            var party = p.Party(Int(q, "party_type"), Int(q, "party_id"));
+            if (party == null) return Refuse("队伍不存在");
+            if (party.status != 1) return Refuse("队伍在工作中");
+            var units = party.units.Where(x => x != 0).Select(x => Leave(p, x)).ToList();
+            party.units = new int[party.units.Length];
+            return new { status = 1, effect_units = units, party };
+        });
     }
 
-    static string EvolveRefusal(GameUnit u) =>
-        u.evo_step != 0 ? u.name + "已经进化过了" : u.level < u.max_level ? u.name + "需要达到" + u.max_level + "级才能进化" : null;
-
-    /// <summary>Registers an endpoint about one of the player's units (player_unit_id in the request).</summary>
-    void OnUnit(string path, Func<System.Text.Json.Nodes.JsonObject, PlayerState, GameUnit, object> h) => On(path, (q, a) =>
+    /// <summary>A unit leaves its party and is free again.</summary>
+    static GameUnit Leave(PlayerState p, int playerUnitId)
     {
-        var u = a.player.Unit(Int(q, "player_unit_id"));
-        return u == null ? Refuse("角色不存在") : h(q, a.player, u);
-    });
+        var u = p.Unit(playerUnitId);
+        u.status = 1;
+        return u;
+    }
 }

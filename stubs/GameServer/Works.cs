@@ -5,28 +5,11 @@ using System.Text.Json.Nodes;
 
 public partial class GameServer
 {
-    /// <summary>GameItem.type by id: 1-99 gift, x01-x49 food, x51-x99 bait, 5xx blueprint, 1000+ debris.</summary>
-    static int ItemKind(int id) => id < 100 ? 2 : id >= 1000 ? 5 : id / 100 == 5 ? 4 : id % 100 > 50 ? 3 : 1;
+    /// <summary>The building of the request when it is of that kind and standing (not being built or in use).</summary>
+    static Building Work(PlayerState p, JsonObject q, int kind) => p.Building(Int(q, "player_building_id")) is Building b && b.building_id == kind && b.status == 1 ? b : null;
 
-    static void AddItem(PlayerState p, int id, int count)
-    {
-        var item = p.Item(id);
-        if (item == null) p.items.Add(item = new GameItem(id, 0) { status = 1, type = ItemKind(id) });
-        item.count += count;
-    }
-
-    /// <summary>A new unit of a catalogue kind joins the player.</summary>
-    GameUnit Join(PlayerState p, int unitId)
-    {
-        var u = JsonSerializer.Deserialize<GameUnit>(JsonSerializer.Serialize(State.catalogue.First(c => c.unit_id == unitId), Json), Json);
-        u.player_unit_id = State.NewId();
-        u.created_at = u.updated_at = u.finished_at = Now;
-        u.status = 1;
-        p.units.Add(u);
-        return u;
-    }
-
-    Building Work(Account a, JsonObject q, int kind) => a.player.Building(Int(q, "player_building_id")) is Building b && b.building_id == kind && b.status == 1 ? b : null;
+    /// <summary>The vortex of the request when a unit is being fished.</summary>
+    static Building Fishing(PlayerState p, JsonObject q) => p.Building(Int(q, "player_building_id")) is Building b && b.building_id == 2 && b.status == 2 ? b : null;
 
     // Drill ground: a training "hour" lasts train_hour_seconds here; last_collected_time is kept so that the game's
     // own hour check (last_collected_time + 3600) falls when that short hour has passed.
@@ -44,21 +27,19 @@ public partial class GameServer
 
     void RegisterWorks()
     {
-        On("/game/building/gift", (q, a) =>
+        On("/game/building/gift", (q, p) =>
         {
-            var p = a.player;
-            var b = Work(a, q, 1);
+            var b = Work(p, q, 1);
             if (b == null) return Refuse("建筑不存在");
+            // [kind (0 currency, 1 item), currency or item id, amount] a day, in turn.
             var gifts = State.rules["cornucopia_gifts"].Deserialize<int[][]>();
             string message = "今天已经领取过了，明天再来吧";
             if (Now / 86400 > b.last_collected_time / 86400)
             {
                 b.ext.time = b.ext.time % gifts.Length + 1;
                 var g = gifts[b.ext.time - 1];
-                if (g[0] == 1) AddItem(p, g[1], g[2]);
-                else if (g[1] == 0) p.profile.currency.gold += g[2];
-                else if (g[1] == 1) p.profile.currency.soul += g[2];
-                else p.profile.currency.jade += g[2];
+                if (g[0] == 1) p.Add(g[1], g[2]);
+                else p.Coin(g[1]) += g[2];
                 b.last_collected_time = Now;
                 message = "签到成功！第" + b.ext.time + "天的礼物已收下";
             }
@@ -68,10 +49,9 @@ public partial class GameServer
                 gifts = gifts.Select(g => new { type = g[0], value = g[0] == 1 ? (object)new { item_id = g[1], value = g[2] } : new { currency = g[1], value = g[2] } }),
             };
         });
-        On("/game/building/fishing", (q, a) =>
+        On("/game/building/fishing", (q, p) =>
         {
-            var p = a.player;
-            var b = Work(a, q, 2);
+            var b = Work(p, q, 2);
             var bait = p.items.Find(i => i.type == 3 && i.item_id == Int(q, "bait_item_id") && i.count > 0);
             if (b == null) return Refuse("万古漩涡正在使用中");
             if (bait == null) return Refuse("诱饵数量不足");
@@ -81,43 +61,34 @@ public partial class GameServer
             b.ext.finished_at = b.finished_time = Now + Rule("fishing_seconds");
             return new { status = 1, building = b };
         });
-        On("/game/building/fishing/fast", (q, a) =>
+        On("/game/building/fishing/fast", (q, p) => Fishing(p, q) is Building b ? Quote(b.ext.finished_at) : Refuse("万古漩涡没有在使用"));
+        On("/game/building/fishing/finish", (q, p) =>
         {
-            var b = a.player.Building(Int(q, "player_building_id"));
-            if (b == null || b.building_id != 2 || b.status != 2) return Refuse("万古漩涡没有在使用");
-            return new { status = 1, fast_build = new FastBuild { need = FastNeed(b.ext.finished_at), current = a.player.profile.currency.jade } };
-        });
-        On("/game/building/fishing/finish", (q, a) =>
-        {
-            var p = a.player;
-            var b = p.Building(Int(q, "player_building_id"));
-            if (b == null || b.building_id != 2 || b.status != 2) return Refuse("万古漩涡没有在使用");
-            if (Int(q, "fast") == 1) { if (!Pay(p.profile, 2, FastNeed(b.ext.finished_at))) return Refuse(Lack(2)); }
-            else if (Now + 2 < b.ext.finished_at) return Refuse("还没有妖怪上钩");
-            var unit = Join(p, State.rules["bait_units"][b.ext.item.ToString()].Deserialize<int[]>()[0]);
+            var b = Fishing(p, q);
+            if (b == null) return Refuse("万古漩涡没有在使用");
+            if (Finish(q, p, b.ext.finished_at, "还没有妖怪上钩") is object no) return no;
+            var unit = Join(p, (int)Table("bait_units", b.ext.item));
             b.status = 1;
             b.ext.item = 0;
             b.ext.finished_at = 0;
             return new { status = 1, building = b, gain_unit = unit, player = p.profile };
         });
-        On("/game/building/cook", (q, a) =>
+        On("/game/building/cook", (q, p) =>
         {
-            var p = a.player;
             if (!p.town.buildings.Any(b => b.building_id == 9 && b.status == 1)) return Refuse("没有可用的天地熔炉");
             var cook = (Get<GameItem[]>(q, "cook_items") ?? new GameItem[0]).Where(i => i.count > 0).ToArray();
             int total = cook.Sum(i => i.count);
             if (total < 3) return Refuse("至少添加三个材料到熔炉中");
-            if (cook.Any(i => ItemKind(i.item_id) != 1 || (p.Item(i.item_id)?.count ?? 0) < i.count)) return Refuse("材料数量不足");
+            if (cook.Any(i => p.Item(i.item_id) is not GameItem have || have.type != 1 || have.count < i.count)) return Refuse("材料数量不足");
             foreach (var i in cook) p.Item(i.item_id).count -= i.count;
             // The bait of the family most put in: meat 1xx, fish 2xx, vegetables 4xx.
             int bait = cook.GroupBy(i => i.item_id / 100).OrderByDescending(g => g.Sum(i => i.count)).First().Key * 100 + 51;
-            AddItem(p, bait, total / 3);
+            p.Add(bait, total / 3);
             return new { status = 1, gain_item = new { type = 1, value = new { item_id = bait, value = total / 3 } } };
         });
-        On("/game/building/training", (q, a) =>
+        On("/game/building/training", (q, p) =>
         {
-            var p = a.player;
-            var b = Work(a, q, 10);
+            var b = Work(p, q, 10);
             if (b == null) return Refuse("建筑不存在");
             var ids = (Get<int[]>(q, "training_units") ?? new int[0]).Distinct().ToArray();
             if (ids.Length > b.ext.size.value) return Refuse("最多只能选择" + b.ext.size.value + "位角色");
@@ -130,27 +101,21 @@ public partial class GameServer
             b.last_collected_time = Now + Rule("train_hour_seconds") - 3600;
             return new { status = 1, building = b, old_units = old, new_units = added };
         });
-        On("/game/building/training/exp", (q, a) =>
+        On("/game/building/training/exp", (q, p) =>
         {
-            var b = Work(a, q, 10);
+            var b = Work(p, q, 10);
             if (b == null || b.ext.training_units.Length == 0) return Refuse("没有正在训练的角色");
             if (Now - HourStart(b) < Rule("train_hour_seconds")) return Refuse("训练还不满一小时");
-            return new { status = 1, old_units = Train(a.player, b), building = b };
+            return new { status = 1, old_units = Train(p, b), building = b };
         });
-        On("/game/building/event/response", (q, a) =>
+        On("/game/building/event/response", (q, p) =>
         {
-            var p = a.player;
             var b = p.Building(Int(q, "player_building_id"));
             if (b?.ext?.run_event?.story == null) return Refuse("没有待处理的事件");
-            var runs = Get<string[]>(q, "run_stories") ?? new string[0];
             b.ext.run_event = null;
             b.ext.event_status = 1;
-            int gold = runs.Sum(r => State.rules["building_event_gold"][r]?.GetValue<int>() ?? 0);
-            p.profile.currency.gold += gold;
-            var units = runs.SelectMany(r => State.rules["building_event_units"][r]?.Deserialize<int[]>() ?? new int[0]).ToArray();
-            foreach (int id in units) Join(p, id);
-            string message = gold > 0 ? "获得金币：" + gold : units.Length > 0 ? "新的妖怪加入了城镇" : null;
-            return new { status = 1, now_building = b, player = p.profile, gain_units = units.Length > 0 ? units : null, message };
+            var (units, message) = EventGains(p, q, "building_event");
+            return new { status = 1, now_building = b, player = p.profile, gain_units = units, message };
         });
     }
 }

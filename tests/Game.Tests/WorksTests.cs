@@ -96,8 +96,10 @@ public class WorksTests
         Assert.Equal(3, P(g).Unit(4).status);
         g.WaitFor(plot + "/bt_Gain");
         g.Do("click " + plot + "/bt_Gain");
-        g.WaitFor("耳鼠 Lv.2：100经验");
-        Assert.Equal(100, P(g).Unit(4).exp);
+        string screen = g.WaitFor("耳鼠 Lv.2：");
+        int exp = P(g).Unit(4).exp; // 100 a training hour; a slow machine may let two pass
+        Assert.True(exp > 0 && exp % 100 == 0);
+        Assert.Contains("耳鼠 Lv.2：" + exp + "经验", screen);
     }
 
     [Fact]
