@@ -23,8 +23,8 @@ public partial class GameServer
                     string rel = Path.GetRelativePath(dir, f).Replace('\\', '/');
                     using var w = z.CreateEntry("Assets/Resources/" + name + "/" + rel).Open();
                     byte[] data = File.ReadAllBytes(f);
-                    // Story files travel encrypted, as the game's StageControl reads them.
-                    if (name == "Story" && rel.EndsWith(".json"))
+                    // Story files travel encrypted, as the game's StageControl reads them; one the editor saved encrypted goes as it is.
+                    if (name == "Story" && rel.EndsWith(".json") && File.ReadAllText(f).TrimStart().StartsWith("{"))
                         data = Encoding.UTF8.GetBytes(AES.AESEncrypt(File.ReadAllText(f), string.Empty));
                     w.Write(data, 0, data.Length);
                 }

@@ -108,7 +108,11 @@ public partial class GameServer
         }
         if (Log) Console.WriteLine(ctx.Request.HttpMethod + " " + host + path + (body == null ? " -> 404" : note));
         ctx.Response.StatusCode = body == null ? 404 : 200;
-        if (body != null) ctx.Response.OutputStream.Write(body, 0, body.Length);
+        if (body != null)
+        {
+            ctx.Response.ContentLength64 = body.Length;
+            ctx.Response.OutputStream.Write(body, 0, body.Length);
+        }
         ctx.Response.Close();
     }
 

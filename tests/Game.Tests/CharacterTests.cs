@@ -9,9 +9,10 @@ public class CharacterTests
 	const string Detail = "MM_CharacterDetail(Clone)/";
 
 	// The regular player's list (Character or Appoint), sorted by a sort-panel button; then the first unit clicked.
-	static TestGame Open(string sort, string button = "bt_Character")
+	static TestGame Open(string sort, string button = "bt_Character", System.Action<TestGame> setup = null)
 	{
 		TestGame g = new TestGame();
+		setup?.Invoke(g);
 		g.Login("player", "player123");
 		g.WaitFor(button);
 		g.Do("click " + button, "click SortPanel/" + sort, "click CharacterList/Unit(Clone)");
@@ -96,10 +97,10 @@ public class CharacterTests
 	[Fact]
 	public void AppointLoadsTheNewMascot()
 	{
-		using TestGame g = Open("Level", "bt_Appoint");
-		Assert.Equal(3, g.Server.State.Account("player").player.kanban);
+		using TestGame g = Open("Friendly", "bt_Appoint", t => t.Server.State.Account("player").player.Unit(2).friendly = 60);
+		Assert.Equal(2, g.Server.State.Account("player").player.kanban);
 		GameObject appoint = (GameObject)typeof(MainMenu).GetField("GO_Appoint", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(MainMenu.mainMenu);
-		Assert.Equal("Assets/Resources/Live2D/010y/010y_zhu.model.json", appoint.GetComponent<LAppModelProxy>().path);
+		Assert.Equal("Assets/Resources/Live2D/002y/002y_zhuh.model.json", appoint.GetComponent<LAppModelProxy>().path);
 		Assert.DoesNotContain("任命失败", g.Screen);
 		Assert.DoesNotContain("MM_UnitySelectCharacter", g.Screen);
 	}

@@ -59,8 +59,6 @@ public class MainMenuTests
 	public void LostSessionReconnectsOrOffersToLogInAgain()
 	{
 		using var game = InMainMenu();
-		game.Start();
-		game.WaitFor("测试玩家");
 		game.Server.ExpireSession("player");
 		MainMenu.alertTime = 180;
 		game.WaitFor("已恢复网络连接");
@@ -77,7 +75,10 @@ public class MainMenuTests
 	public void SettingsChangeNameSaveAudioExitAndLogOut()
 	{
 		using var game = InMainMenu();
-		game.Do("click bt_Set", "click bt_ChangeName", "type tx_Name 小明", "click InputName(Clone)/bt_OK");
+		string screen = game.Do("click bt_Set", "click bt_ChangeName", "key Escape", "screen");
+		Assert.DoesNotContain("InputName(Clone)", screen);
+		Assert.Contains("MM_Other(Clone)/ButtonPanel/bt_ChangeName", screen);
+		game.Do("click bt_ChangeName", "type tx_Name 小明", "click InputName(Clone)/bt_OK");
 		Assert.Contains("tx_PlayerName [Text] \"小明\"", game.Screen);
 		game.Do("click bt_SetAudio", "slide sd_BGM 0.5", "slide sd_Effect 0.25", "slide sd_Voice 0.75");
 		Assert.Contains("tx_BGM [Text] \"50%\"", game.Screen);
@@ -89,6 +90,6 @@ public class MainMenuTests
 		Assert.Equal(0.5F, GameObject.Find("GameBGM").GetComponent<AudioSource>().volume);
 		Assert.Contains("tx_Voice [Text] \"75%\"", game.Do("click bt_Set", "click bt_SetAudio", "screen"));
 		game.Do("click MM_Other(Clone)/bt_Close", "click bt_OutLogin");
-		game.WaitFor("LoginOrRegister(Clone)/Login");
+		Assert.DoesNotContain("MM_Other", game.WaitFor("LoginOrRegister(Clone)/Login"));
 	}
 }

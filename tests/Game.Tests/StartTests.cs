@@ -45,15 +45,16 @@ public class StartTests
 		game.Login("player", "");
 		game.WaitFor("用户名或密码不能为空");
 		game.Do("click MsgBox/bt_OK", "type tx_UserPWD wrong123", "click Login(Clone)/bt_OK");
-		game.WaitFor("登陆失败");
+		Assert.DoesNotContain("MsgBox(Clone)/bt_Cancel", game.WaitFor("登陆失败"));
 		game.Do("click MsgBox/bt_OK", "click Login(Clone)/bt_Cancel");
 		game.Do("click LoginOrRegister(Clone)/Register");
 		game.WaitFor("tx_ConfirmPWD");
 		game.Do("type tx_UserID fresh1", "type tx_UserPWD fresh123", "type tx_ConfirmPWD fresh123", "click Register(Clone)/bt_OK");
 		game.Login("fresh1", "fresh123");
 		game.WaitFor("InputKey(Clone)/tx_Key");
-		game.Do("type tx_Key ABCD-1234", "click InputKey(Clone)/bt_OK");
-		game.WaitFor("激活码无效");
+		Assert.Contains("激活码无效", game.Do("type tx_Key ABCD-1234", "click InputKey(Clone)/bt_OK", "screen"));
+		game.Do("click MsgBox/bt_OK", "key Escape");
+		Assert.DoesNotContain("InputKey(Clone)", game.WaitFor("LoginOrRegister(Clone)/Login"));
 	}
 
 	[Fact]

@@ -49,7 +49,7 @@ public class StoryEditorTests
     // A story with a character and an option of two branches, as plain files se_src, se_src_1, se_src_2.
     static void WriteOptionStory()
     {
-        Write("se_src", new[] { "祸斗" }, Target(StoryType.模型状态, "显示"), Say("祸斗", "你好"), Option("向左", "se_src_1"), Option("向右", "se_src_2"), Say("祸斗", "完"));
+        Write("se_src", new[] { "祸斗" }, Target(StoryType.模型状态, "显示"), new StoryNormal(StoryType.其他, "#探索背景"), Say("祸斗", "你好"), Option("向左", "se_src_1"), Option("向右", "se_src_2"), Say("祸斗", "完"));
         Write("se_src_1", new string[0], Say("玩家", "左边"));
         Write("se_src_2", new string[0], Say("祸斗", "右边"));
     }
@@ -74,8 +74,8 @@ public class StoryEditorTests
         Cmd(g, "new");
         Assert.Empty(StoryControl.storyList.storyObject);
         Assert.Contains("加载完成！", Cmd(g, "load se_aes"));
-        Assert.Equal(5, StoryControl.storyList.storyObject.Count);
-        Assert.Equal("右边", ((StoryList)StoryControl.storyList.storyObject[3]).storyObject[0].storyText);
+        Assert.Equal(6, StoryControl.storyList.storyObject.Count);
+        Assert.Equal("右边", ((StoryList)StoryControl.storyList.storyObject[4]).storyObject[0].storyText);
         Cmd(g, "aesoff");
         Assert.Contains("错误：文本格式非法！", Cmd(g, "load se_aes"));
     }
@@ -131,9 +131,10 @@ public class StoryEditorTests
             WriteOptionStory();
             Cmd(editor, "aesoff");
             Cmd(editor, "load se_src");
+            Cmd(editor, "aeson");
             Assert.Contains("存储完成！", Cmd(editor, "save se_game"));
         }
-        // The CDN stand-in packs (and encrypts) the Story folder it serves; the saved files join it for this run.
+        // The CDN stand-in packs the Story folder it serves (encrypting the plain files); the saved files join it for this run.
         string story = AppContext.BaseDirectory + "Assets/Resources/Story/";
         string[] files = { "se_game.json", "se_game_1.json", "se_game_2.json" };
         try

@@ -76,7 +76,10 @@ public class StoryTests
         NewStage(D("你好，[玩家名称]，这句话一个字一个字地出现。"),
             L(StoryType.条件, "甲", "c1", D("甲成立")), L(StoryType.条件, "!甲", "c2", D("甲不成立")),
             L(StoryType.选项, "向左走", "o1", D("左边")), L(StoryType.选项, "向右走", "o2", D("右边")),
-            new StoryNormal(StoryType.触摸区域, "0,0,100,100"), D("完"));
+            new StoryNormal(StoryType.触摸区域, "0,0,100,100"), new StoryTarget(StoryType.模型坐标, "0,1000000", "祸斗"), D("完"));
+        GameObject panel = new GameObject("祸斗"); // a character for the move: it can be skipped by a click
+        panel.AddComponent<UIWindow>();
+        StoryStage.CLL.Add("祸斗", panel.AddComponent<UnityEngine.UI.RawImage>().gameObject, null);
         Console.RunFrames(0.2F);
         Assert.DoesNotContain("地出现。", Console.Screen());
         Assert.Contains("\"你好，小明，这句话一个字一个字地出现。\"", Do("click StoryStage"));
@@ -84,10 +87,13 @@ public class StoryTests
         string options = Do("click StoryStage");
         Assert.Contains("\"向左走\"", options);
         Assert.Contains("\"向右走\"", options);
+        Assert.Contains("\"向左走\"", Do("click Dropdown"));
         Assert.Contains("\"左边\"", Do("click Option"));
         Assert.Contains("TouchObject", Do("click StoryStage"));
         Assert.Contains("TouchObject", Do("click StoryStage"));
-        Assert.Contains("\"完\"", Do("click TouchObject"));
+        Assert.DoesNotContain("\"完\"", Do("click TouchObject"));
+        Assert.Contains("\"完\"", Do("click StoryStage"));
+        Assert.Null(ran);
         Do("click StoryStage");
         Assert.Equal(new[] { "c1", "o1" }, ran);
     }

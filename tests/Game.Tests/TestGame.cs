@@ -32,6 +32,7 @@ public sealed class TestGame : IDisposable
 		StoryStage.IsPlay = false;
 		LoadScene.IsShow = false;
 		MM_Usual.MapID = 0;
+		StoryStage.OtherBackground = "white";
 		Scenes.Register();
 		SceneManager.LoadScene(scene);
 		Console.Settle();

@@ -80,6 +80,9 @@ public class TownTests
 		Assert.Equal(2, At(g, 1, 4).level);
 		Assert.True(P(g).profile.currency.jade < 200);
 		Assert.Contains("Level [Text] \"等级：     2\"", g.Do("click Plot4", "screen"));
+		g.Server.Skew += 60; // past the upgrade's first countdown: the closed window's timer is gone with it
+		g.Do("click MM_Build/bt_Unity", "click MM_Unity/bt_Close", "wait 2");
+		Assert.Single(g.Server.Requests, r => r.EndsWith("/game/building/build/finish")); // the fast one
 	}
 
 	[Fact]

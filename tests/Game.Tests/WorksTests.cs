@@ -107,6 +107,10 @@ public class WorksTests
     {
         using var g = Open();
         g.WaitFor("002(Clone)/Tip(Clone)");
+        string plot = Plot(g, 2); // fishing refreshes the town: the walker is new, and so is its bubble
+        g.Do("click " + plot, "click " + plot + "/Vortex/Use", "click MM_Food/GO_ItemList/Food", "click MsgBox/bt_OK");
+        Assert.Equal(2, B(g, 2).status);
+        g.WaitFor("002(Clone)/Tip(Clone)");
         Assert.DoesNotContain("refused", g.Do("click 002/Tip"));
         Assert.Contains("原来是一只迷路的耳鼠", Play(g, "新的妖怪加入了城镇"));
         Assert.Null(B(g, 3).ext.run_event);

@@ -1,4 +1,4 @@
-// Stand-in for Unity's AudioSource, Camera, GUITexture and Animator (bool parameters send their view-given messages like clip events).
+// Stand-in for Unity's AudioSource, Camera, GUITexture and Animator (bool parameters send their view-given messages like clip events; int parameters may show children).
 using System;
 using System.Collections.Generic;
 using System.Text.Json;
@@ -48,7 +48,16 @@ namespace UnityEngine
             public bool start;
         }
 
+        // An int parameter's value shows the children listed for it (names space-separated, by value) and hides the others listed.
+        [Serializable]
+        internal class IntChildren
+        {
+            public string name;
+            public List<string> shows = new List<string>();
+        }
+
         [SerializeField] List<BoolEvent> m_Events = new List<BoolEvent>();
+        [SerializeField] List<IntChildren> m_Children = new List<IntChildren>();
         [NonSerialized] Dictionary<string, float> m_Values;
 
         Dictionary<string, float> Values
@@ -67,11 +76,22 @@ namespace UnityEngine
             }
         }
 
-        // A view's entry: parameter name -> [message when true, message when false, starting value].
+        // A view's entry: parameter name -> [message when true, message when false, starting value],
+        // or for an int parameter, per value the children it shows: [[], ["A"], ["A", "B"]].
         internal void Configure(string parameter, JsonElement entry)
         {
             var e = new BoolEvent { name = parameter };
             var a = entry.ValueKind == JsonValueKind.Array ? new List<JsonElement>(entry.EnumerateArray()) : new List<JsonElement>();
+            if (a.Count > 0 && a[0].ValueKind == JsonValueKind.Array)
+            {
+                var c = new IntChildren { name = parameter };
+                foreach (var v in a)
+                {
+                    c.shows.Add(string.Join(" ", v.EnumerateArray()));
+                }
+                m_Children.Add(c);
+                return;
+            }
             string At(int i) => i < a.Count && a[i].ValueKind == JsonValueKind.String ? a[i].GetString() : null;
             e.onTrue = At(0);
             e.onFalse = At(1);
@@ -105,7 +125,23 @@ namespace UnityEngine
         }
 
         public bool GetBool(string name) => Values.TryGetValue(name, out var v) && v != 0;
-        public void SetInteger(string name, int value) => Values[name] = value;
+        public void SetInteger(string name, int value)
+        {
+            Values[name] = value;
+            var c = m_Children.Find(x => x.name == name);
+            if (c != null)
+            {
+                var all = string.Join(" ", c.shows).Split(' ');
+                var shown = value >= 0 && value < c.shows.Count ? c.shows[value].Split(' ') : new string[0];
+                foreach (var t in transform.m_Children)
+                {
+                    if (Array.IndexOf(all, t.m_GameObject.name) >= 0)
+                    {
+                        t.m_GameObject.SetActive(Array.IndexOf(shown, t.m_GameObject.name) >= 0);
+                    }
+                }
+            }
+        }
         public void SetFloat(string name, float value) => Values[name] = value;
 
         public void SetBool(string name, bool value)

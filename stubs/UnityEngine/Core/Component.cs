@@ -9,8 +9,16 @@ namespace UnityEngine
         internal GameObject m_GameObject;
         internal bool m_Awoken;
 
-        public GameObject gameObject { get { return m_GameObject; } }
-        public Transform transform { get { return m_GameObject.transform; } }
+        // Once destroyed, a component's gameObject and transform throw, as Unity's do.
+        public GameObject gameObject
+        {
+            get
+            {
+                if (m_Destroyed) throw new MissingReferenceException("The object of type '" + GetType().Name + "' has been destroyed but you are still trying to access it.");
+                return m_GameObject;
+            }
+        }
+        public Transform transform { get { return gameObject.transform; } }
         public override string name { get { return m_GameObject.name; } set { m_GameObject.name = value; } }
 
         public T GetComponent<T>() { return m_GameObject.GetComponent<T>(); }
@@ -18,6 +26,11 @@ namespace UnityEngine
 
         // Called when the GameObject first becomes active in the scene, where a MonoBehaviour gets Awake.
         internal virtual void OnEngineAwake() { }
+    }
+
+    public class MissingReferenceException : Exception
+    {
+        public MissingReferenceException(string message) : base(message) { }
     }
 
     public class Behaviour : Component

@@ -210,7 +210,7 @@ namespace UnityEngine.Headless
             do Frame(); while (Engine.Now < end && !Engine.quit);
         }
 
-        // Frames until a whole second passes with no web request in flight (at most a minute).
+        // Frames until a second and a half passes with no web request in flight (at most a minute), so the boxes the game shows one second late are up.
         public static void Settle()
         {
             float quiet = Engine.Now, limit = quiet + 60;
@@ -218,7 +218,7 @@ namespace UnityEngine.Headless
             {
                 Frame();
                 if (Engine.RequestsInFlight > 0) quiet = Engine.Now;
-                else if (Engine.Now - quiet >= 1) break;
+                else if (Engine.Now - quiet >= 1.5f) break;
             }
         }
 

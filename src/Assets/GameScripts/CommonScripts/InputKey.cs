@@ -20,6 +20,7 @@ public class InputKey : MonoBehaviour
         bt_OK.onClick.AddListener(OnOKClick);
         bt_Cancel.onClick.AddListener(OnCancelClick);
         transform.GetComponent<UIWindow>().onWindowHided = OnWindowHided;
+        GameObject.Find("AndroidKey").GetComponent<AndroidKey>().onReturn = OnCancelClick;
     }
 
     void OnOKClick()

@@ -14,12 +14,16 @@ public class InputName : MonoBehaviour
 
     public InputField tx_Name;
     public Button bt_OK, bt_Cancel;
+    // 关闭时交还返回键（从设置窗口打开时为主界面的返回）
+    AndroidKey.OnReturn LastReturn;
 
     void Start()
     {
         bt_OK.onClick.AddListener(OnOKClick);
         bt_Cancel.onClick.AddListener(OnCancelClick);
         transform.GetComponent<UIWindow>().onWindowHided = OnWindowHided;
+        LastReturn = GameObject.Find("AndroidKey").GetComponent<AndroidKey>().onReturn;
+        GameObject.Find("AndroidKey").GetComponent<AndroidKey>().onReturn = OnCancelClick;
     }
 
     void OnOKClick()
@@ -40,6 +44,7 @@ public class InputName : MonoBehaviour
         yield return new WaitForEndOfFrame();
         msgBox.Hide();
         transform.GetComponent<UIWindow>().HideWindow();
+        GameObject.Find("AndroidKey").GetComponent<AndroidKey>().onReturn = LastReturn;
         if (onInputNameEnd != null)
         {
             onInputNameEnd(response.player.info.name);
@@ -49,6 +54,7 @@ public class InputName : MonoBehaviour
     void OnCancelClick()
     {
         transform.GetComponent<UIWindow>().HideWindow();
+        GameObject.Find("AndroidKey").GetComponent<AndroidKey>().onReturn = LastReturn;
         if (onInputNameCancel != null)
         {
             onInputNameCancel();

@@ -43,6 +43,7 @@ public class UILoginButtonEvent : MonoBehaviour
                 Debug.Log("外层服务器登陆成功");
                 getLogin.Update();
                 PlayerPrefs.SetString("auto_username", UserID);
+                WWWPost.auto_username = UserID;
                 IsLogin = true;
                 MsgBox.Hide();
             }

@@ -631,6 +631,9 @@ public class MM_Build : MonoBehaviour
 					GO.GetComponent<AI_WBuild> ().onEvent = OnEvent;
 					SpineList.Add (GO);
 				}
+				for (int i = 0; i < EventList.Count; i++) {
+					EventList [i].ext.FJ_IsShowTip = false;
+				}
 			}
 		}
 

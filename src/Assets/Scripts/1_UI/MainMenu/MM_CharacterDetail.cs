@@ -226,7 +226,7 @@ public class MM_CharacterDetail : MonoBehaviour
 		if (response.single_unit.is_kanban == 1)
 		{
 			Asset.gamePlayerData.kanban = response.single_unit;
-			MainMenu.mainMenu.SetAppoint(Asset.gamePlayerData.kanban.unit_id.ToString("000") + ((Asset.gamePlayerData.kanban.evo_step == 0) ? "y" : string.Empty), (Asset.gamePlayerData.kanban.friendly / Asset.gamePlayerData.kanban.friendly_max >= 0.5f) ? "h" : string.Empty);
+			MainMenu.mainMenu.SetAppoint(Asset.gamePlayerData.kanban.unit_id.ToString("000") + ((Asset.gamePlayerData.kanban.evo_step == 0) ? "y" : string.Empty), ((float)Asset.gamePlayerData.kanban.friendly / Asset.gamePlayerData.kanban.friendly_max >= 0.5f) ? "h" : string.Empty);
 		}
 		this.Ini(response.single_unit);
 		if (this.Parent != null)

@@ -643,7 +643,7 @@ public class MainMenu : MonoBehaviour
             GO.SetActive(true);
             GO_Appoint = GO.transform.GetChild(1).GetChild(0).gameObject;//设置预制体的位置
             SetAppoint(Asset.gamePlayerData.kanban.unit_id.ToString("000") + (Asset.gamePlayerData.kanban.evo_step == 0 ? "y" : string.Empty),
-            Asset.gamePlayerData.kanban.friendly / Asset.gamePlayerData.kanban.friendly_max >= 0.5f ? "h" : string.Empty);
+            (float)Asset.gamePlayerData.kanban.friendly / Asset.gamePlayerData.kanban.friendly_max >= 0.5f ? "h" : string.Empty);
             if (UpGameDataControl.WWWLoadError == string.Empty)
             {
                 if (!LoadScene.IsShow)
@@ -771,6 +771,12 @@ public class MainMenu : MonoBehaviour
         Debug.Log("DestroyMainMenu");
         Destroy(GO_Appoint.transform.parent.parent.gameObject);
         GameInitialize.SGO_GameBackground.SetActive(true);
+        //主界面的窗体随主界面关闭（场景卸载时已找不到）
+        GameObject GO_Window = GameObject.Find("MainMenuWindow");
+        for (int i = 0; GO_Window != null && i < GO_Window.transform.childCount; i++)
+        {
+            Destroy(GO_Window.transform.GetChild(i).gameObject);
+        }
     }
 
     //创建回到主界面时全部窗体隐藏

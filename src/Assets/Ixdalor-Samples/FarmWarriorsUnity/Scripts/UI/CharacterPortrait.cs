@@ -68,7 +68,7 @@ public class CharacterPortrait : MonoBehaviour, IPointerClickHandler
 	{
 		Asset.gamePlayerData.kanban = response.kanban;
 		MainMenu.mainMenu.SetAppoint (Asset.gamePlayerData.kanban.unit_id.ToString ("000") + (Asset.gamePlayerData.kanban.evo_step == 0 ? "y" : string.Empty),
-			Asset.gamePlayerData.kanban.friendly / Asset.gamePlayerData.kanban.friendly_max >= 0.5f ? "h" : string.Empty);
+			(float)Asset.gamePlayerData.kanban.friendly / Asset.gamePlayerData.kanban.friendly_max >= 0.5f ? "h" : string.Empty);
 
 		yield return new WaitForEndOfFrame ();
 

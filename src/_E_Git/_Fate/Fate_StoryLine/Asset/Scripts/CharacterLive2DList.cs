@@ -353,6 +353,7 @@ public class CharacterLive2DList
                 ControlModel.anchoredPosition = V2_Target;
                 SS_Parent.IsOption = false;
                 SS_Parent.Next();
+                return;
             }
 
             ControlModel.anchoredPosition = Vector2.Lerp(ControlModel.anchoredPosition, V2_Target, 0.2f);
@@ -373,6 +374,7 @@ public class CharacterLive2DList
                 ControlModel.localRotation = Quaternion.Euler(0, 0, Rotate_Target);
                 SS_Parent.IsOption = false;
                 SS_Parent.Next();
+                return;
             }
 
             ControlModel.localRotation = Quaternion.Lerp(ControlModel.localRotation, Quaternion.Euler(0, 0, Rotate_Target), 0.1f);
@@ -395,6 +397,7 @@ public class CharacterLive2DList
                 ControlModel.localScale = V3_Target;
                 SS_Parent.IsOption = false;
                 SS_Parent.Next();
+                return;
             }
 
             ControlModel.localScale = Vector3.Lerp(ControlModel.localScale, V3_Target, 0.2f);
