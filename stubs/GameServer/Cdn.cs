@@ -24,8 +24,9 @@ public partial class GameServer
                     using var w = z.CreateEntry("Assets/Resources/" + name + "/" + rel).Open();
                     byte[] data = File.ReadAllBytes(f);
                     // Story files travel encrypted, as the game's StageControl reads them; one the editor saved encrypted goes as it is.
-                    if (name == "Story" && rel.EndsWith(".json") && File.ReadAllText(f).TrimStart().StartsWith("{"))
-                        data = Encoding.UTF8.GetBytes(AES.AESEncrypt(File.ReadAllText(f), string.Empty));
+                    string text = name == "Story" && rel.EndsWith(".json") ? File.ReadAllText(f) : null;
+                    if (text != null && text.TrimStart().StartsWith("{"))
+                        data = Encoding.UTF8.GetBytes(AES.AESEncrypt(text, string.Empty));
                     w.Write(data, 0, data.Length);
                 }
             return bundles[name] = ms.ToArray();
