@@ -63,7 +63,7 @@ public class AI : MonoBehaviour
     /// GetRandomNumber：随机数
     /// </summary>
     public static int GetRandomNumber() {
-        var ran = (int)DateTime.Now.Ticks;
+        var ran = Guid.NewGuid().GetHashCode();
         return ran;
     }
 

@@ -137,6 +137,11 @@ class Asset : MonoBehaviour
         AssetLoadProgress = 0;
         WWW wwwLoad = WWW.LoadFromCacheOrDownload(AssetName.GetAsset(assetName).url, AssetName.GetAsset(assetName).version);
         yield return wwwLoad;
+        if (wwwLoad.error != null)
+        {
+            MsgBox.CreateBUGMsgBox(wwwLoad.error);
+            yield break;
+        }
         string[] AssetList = wwwLoad.assetBundle.GetAllAssetNames();
         for (int i = 0; i < AssetList.Length; i++)
         {
@@ -167,6 +172,11 @@ class Asset : MonoBehaviour
         AssetLoadProgress = 0;
         WWW wwwLoad = WWW.LoadFromCacheOrDownload(AssetName.GetAsset(assetName).url, AssetName.GetAsset(assetName).version);
         yield return wwwLoad;
+        if (wwwLoad.error != null)
+        {
+            MsgBox.CreateBUGMsgBox(wwwLoad.error);
+            yield break;
+        }
         string[] AssetList = wwwLoad.assetBundle.GetAllAssetNames();
         for (int i = 0; i < AssetList.Length; i++)
         {
@@ -198,6 +208,11 @@ class Asset : MonoBehaviour
     {
         WWW wwwLoad = WWW.LoadFromCacheOrDownload(AssetName.GetAsset(assetName).url, AssetName.GetAsset(assetName).version);
         yield return wwwLoad;
+        if (wwwLoad.error != null)
+        {
+            MsgBox.CreateBUGMsgBox(wwwLoad.error);
+            yield break;
+        }
         LastLoadAssetText = wwwLoad.assetBundle.LoadAsset<TextAsset>(("Assets/Resources/" + assetName + "/" + ObjectName).ToLower()).text;
         wwwLoad.assetBundle.Unload(false);
     }
@@ -217,6 +232,11 @@ class Asset : MonoBehaviour
             WWW wwwLoad = WWW.LoadFromCacheOrDownload(AssetName.GetAsset(assetName).url, AssetName.GetAsset(assetName).version);//任务更新此处有修改
 
             yield return wwwLoad;
+            if (wwwLoad.error != null)
+            {
+                MsgBox.CreateBUGMsgBox(wwwLoad.error);
+                yield break;
+            }
             string[] AssetList = wwwLoad.assetBundle.GetAllAssetNames();
 
             LoadGameObjectList.Clear();
@@ -274,7 +294,8 @@ class Asset : MonoBehaviour
                 BufferAssetName = string.Empty;
 
 
-                wwwBufferLoad.assetBundle.Unload(false);
+                if (wwwBufferLoad.assetBundle != null)
+                    wwwBufferLoad.assetBundle.Unload(false);
             }
         }
     }
@@ -328,6 +349,7 @@ class Asset : MonoBehaviour
             {
                 wwwBufferLoad=null;
             }
+        wwwBufferLoad = null;
     }
     #endregion
     /// <summary>

@@ -39,7 +39,9 @@ public class Blueprint : MonoBehaviour
     {
         get
         {
-            return Convert.ToInt32(tx_Number.text);
+            int number;
+            int.TryParse(tx_Number.text, out number);
+            return number;
         }
         set
         {

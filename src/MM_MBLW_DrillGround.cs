@@ -42,6 +42,10 @@ public class MM_MBLW_DrillGround : BuildListWindow {
 		transform.parent.GetComponent<BuildListButton> ().bt_Gain.onClick.AddListener (OnGainClick);
 	}
 
+	void OnDestroy () {
+		UpGameDataControl.OnTimer.Remove (OnTimer);
+	}
+
 	private void OnUseClick() {
 		Debug.Log ("OnUseClick");
 		MM_UnitySelectCharacter msc = MainMenu.ShowUnitySelectCharacter (1, "DrillGround").GetComponent<MM_UnitySelectCharacter>();

@@ -55,6 +55,10 @@ public class MM_MBLW_Norm : BuildListWindow {
 		transform.parent.GetComponent<BuildListButton> ().bt_Gain.onClick.AddListener (OnGainClick);
 	}
 
+	void OnDestroy () {
+		UpGameDataControl.OnTimer.Remove (OnTimer);
+	}
+
 	private void OnTimer() {
 		if (StateID == 0) {
 			float count;

@@ -24,6 +24,10 @@ public class MM_MBLW_Smelter : BuildListWindow {
 		Use.onClick.AddListener (OnUse);
 	}
 
+	void OnDestroy () {
+		UpGameDataControl.OnTimer.Remove (OnTimer);
+	}
+
 	private void OnTimer() {
 		if (!IsBuildAccomplish && StateID == 1) {
 			long time = gamebuilding.finished_time - Asset.ServerTime;

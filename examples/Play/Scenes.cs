@@ -27,7 +27,6 @@ public static class Scenes
         new GameObject("GameBGM").AddComponent<AudioSource>();
         new GameObject("GameAudio").AddComponent<AudioSource>();
         new GameObject("AndroidKey").AddComponent<AndroidKey>();
-        new GameObject("Live2DModelList");
 
         Transform canvas = new GameObject("Canvas").transform;
         GameObject background = Child("GameBackground", canvas);
@@ -41,7 +40,8 @@ public static class Scenes
         gameInitialize.GameBackground = background;
         new GameObject("UpGameDataControl").AddComponent<UpGameDataControl>();
 
-        GameObject stage = new GameObject("StageControl");
+        // StageControl sits on Live2DModelList: a story's Live2D cameras are its children, cleared when the story ends.
+        GameObject stage = new GameObject("Live2DModelList");
         stage.SetActive(false);
         StageControl stageControl = stage.AddComponent<StageControl>();
         stageControl.Live2D_Canvas = Resources.Load("Tool/Live2DCanvas") as GameObject;

@@ -77,10 +77,13 @@ public class InboxTests
         Assert.Contains("Level: 3", g.WaitFor("天狗的心事"));
         g.Do("click StoryButton(Clone)");
         string seen = "";
+        UnityEngine.Texture model = null;
         for (int i = 0; i < 40 && story.status == 1; i++)
         {
             string s = g.Screen;
             seen += s;
+            UnityEngine.Transform models = UnityEngine.GameObject.Find("Live2DModelList").transform;
+            if (models.childCount > 0) model = models.GetChild(0).GetComponent<UnityEngine.Camera>().targetTexture;
             g.Do(s.Contains("StoryStage(Clone) [Button]") ? "click GamePanel/StoryStage(Clone)" : "wait 1");
         }
         Assert.Contains("大家都说我是猫", seen);
@@ -88,5 +91,13 @@ public class InboxTests
         string end = g.WaitFor("剧情事件「天狗的心事」完成");
         Assert.DoesNotContain("StoryButton(Clone)", end);
         Assert.Equal(2, story.status);
+        Assert.NotNull(model);
+        Assert.True(model == null); // the story's render texture went with it
+
+        story.status = 1;
+        story.ext.story_list[0] = "wu"; // a story the bundle lacks: an error, and nothing plays
+        g.Do("click MsgBox/bt_OK", "key Home", "click bt_Event", "click StoryButton(Clone)");
+        g.WaitFor("错误：执行不存在的剧本");
+        Assert.False(StoryStage.IsPlay);
     }
 }

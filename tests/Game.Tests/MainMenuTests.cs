@@ -58,7 +58,18 @@ public class MainMenuTests
 	[Fact]
 	public void LostSessionReconnectsOrOffersToLogInAgain()
 	{
-		using var game = InMainMenu();
+		using var game = new TestGame();
+		var start = game.Server.Handlers["/game/start"]; // the main menu's first load is refused, its retry answered
+		int starts = 0;
+		game.Server.Handlers["/game/start"] = (q, a) => ++starts == 2 ? GameServer.Refuse("服务器维护中") : start(q, a);
+		game.Login("player", "player123");
+		game.WaitFor("角色数据拉取失败");
+		GameObject mascot = GameObject.Find("Appoint(Clone)");
+		game.Do("click MsgBox(Clone)/bt_OK");
+		game.WaitFor("测试玩家");
+		game.Do("click MsgBox(Clone)/bt_OK"); // the refused load's "任命失败"
+		Assert.True(mascot == null);
+		Assert.NotNull(GameObject.Find("Appoint(Clone)"));
 		game.Server.ExpireSession("player");
 		MainMenu.alertTime = 180;
 		game.WaitFor("已恢复网络连接");
@@ -91,5 +102,9 @@ public class MainMenuTests
 		Assert.Contains("tx_Voice [Text] \"75%\"", game.Do("click bt_Set", "click bt_SetAudio", "screen"));
 		game.Do("click MM_Other(Clone)/bt_Close", "click bt_OutLogin");
 		Assert.DoesNotContain("MM_Other", game.WaitFor("LoginOrRegister(Clone)/Login"));
+		Caching.CleanCache(); // the bundles are gone from the cache and the network is down
+		System.Environment.SetEnvironmentVariable("http_proxy", "http://127.0.0.1:1");
+		game.Do("click LoginOrRegister(Clone)/Login", "click MsgBox(Clone)/bt_OK");
+		Assert.True(UnityEngine.Headless.Player.Quit);
 	}
 }

@@ -64,8 +64,9 @@ public class RuleTests
 		Assert.Equal(string.Empty, cn[true, "白泽"]);
 		cn[true, "雪女"] = "010";
 		cn[false, "002"] = "天狗";
+		cn[false, "雪女"] = "雪姬";
 		Assert.Equal(new[] { "010", "002" }, cn.C_ID);
-		Assert.Equal(new[] { "雪女", "天狗" }, cn.C_Name);
+		Assert.Equal(new[] { "雪姬", "天狗" }, cn.C_Name);
 	}
 
 	static StoryList List(params string[] texts)

@@ -46,6 +46,12 @@ public class StartTests
 		game.WaitFor("用户名或密码不能为空");
 		game.Do("click MsgBox/bt_OK", "type tx_UserPWD wrong123", "click Login(Clone)/bt_OK");
 		Assert.DoesNotContain("MsgBox(Clone)/bt_Cancel", game.WaitFor("登陆失败"));
+		var login = game.Server.Handlers["/auth/login"]; // the network goes down between the account and the game server
+		game.Server.Handlers["/auth/login"] = (q, a) => { System.Environment.SetEnvironmentVariable("http_proxy", "http://127.0.0.1:1"); return login(q, a); };
+		game.Do("click MsgBox/bt_OK", "type tx_UserPWD player123", "click Login(Clone)/bt_OK");
+		game.WaitFor("登陆失败：");
+		game.Server.Handlers["/auth/login"] = login;
+		System.Environment.SetEnvironmentVariable("http_proxy", "http://127.0.0.1:" + game.Server.Port);
 		game.Do("click MsgBox/bt_OK", "click Login(Clone)/bt_Cancel");
 		game.Do("click LoginOrRegister(Clone)/Register");
 		game.WaitFor("tx_ConfirmPWD");

@@ -1,3 +1,5 @@
+using System.IO;
+using System.IO.Compression;
 using UnityEngine;
 using Xunit;
 using Console = UnityEngine.Headless.Player;
@@ -73,10 +75,15 @@ public class StoryTests
     {
         StoryStage.StoryCondition.Clear();
         StoryStage.StoryCondition.SetCondition("甲", true);
-        NewStage(D("你好，[玩家名称]，这句话一个字一个字地出现。"),
-            L(StoryType.条件, "甲", "c1", D("甲成立")), L(StoryType.条件, "!甲", "c2", D("甲不成立")),
+        string bundle = Path.Combine(Directory.CreateTempSubdirectory("bundle").FullName, "Live2D.assetbundle");
+        using (ZipArchive zip = ZipFile.Open(bundle, ZipArchiveMode.Create)) zip.CreateEntry("Assets/Resources/Live2D/yue.ogg");
+        FileManager.wwwLoad = new WWW("file://" + bundle);
+        while (!FileManager.wwwLoad.isDone) Console.RunFrames(0.1F);
+        StoryStage stage = NewStage(D("你好，[玩家名称]，这句话一个字一个字地出现。"),
+            L(StoryType.条件, "甲", "c1", new StoryNormal(StoryType.背景音乐, "yue"), D("甲成立")), L(StoryType.条件, "!甲", "c2", D("甲不成立")),
             L(StoryType.选项, "向左走", "o1", D("左边")), L(StoryType.选项, "向右走", "o2", D("右边")),
-            new StoryNormal(StoryType.触摸区域, "0,0,100,100"), new StoryTarget(StoryType.模型坐标, "0,1000000", "祸斗"), D("完"));
+            new StoryNormal(StoryType.触摸区域, "0,0,100,100"), new StoryTarget(StoryType.模型坐标, "0,1000000", "祸斗"),
+            new StoryNormal(StoryType.触摸区域, "0,0"), D("完"));
         GameObject panel = new GameObject("祸斗"); // a character for the move: it can be skipped by a click
         panel.AddComponent<UIWindow>();
         StoryStage.CLL.Add("祸斗", panel.AddComponent<UnityEngine.UI.RawImage>().gameObject, null);
@@ -84,6 +91,7 @@ public class StoryTests
         Assert.DoesNotContain("地出现。", Console.Screen());
         Assert.Contains("\"你好，小明，这句话一个字一个字地出现。\"", Do("click StoryStage"));
         Assert.Contains("\"甲成立\"", Do("click StoryStage"));
+        Assert.Equal("yue", stage.GetComponent<AudioSource>().clip?.name); // music of a condition's branch, preloaded
         string options = Do("click StoryStage");
         Assert.Contains("\"向左走\"", options);
         Assert.Contains("\"向右走\"", options);
@@ -92,7 +100,7 @@ public class StoryTests
         Assert.Contains("TouchObject", Do("click StoryStage"));
         Assert.Contains("TouchObject", Do("click StoryStage"));
         Assert.DoesNotContain("\"完\"", Do("click TouchObject"));
-        Assert.Contains("\"完\"", Do("click StoryStage"));
+        Assert.Contains("\"完\"", Do("click StoryStage")); // past a touch area given too few numbers
         Assert.Null(ran);
         Do("click StoryStage");
         Assert.Equal(new[] { "c1", "o1" }, ran);

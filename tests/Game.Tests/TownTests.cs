@@ -205,11 +205,11 @@ public class TownTests
 
 		GameUnit[] units = { U(1, 1), U(2, 2) };
 		SetAsset("gameUnit", units);
-		GameUnit.UpdateUnit(units, new[] { U(2, 10), U(3, 1) });
+		GameUnit.UpdateUnit(units, new[] { U(2, 10), U(3, 1), U(4, 2) });
 		GameUnit[] now = (GameUnit[])AssetT.GetField("gameUnit").GetValue(null);
-		Assert.Equal(new[] { 1, 10, 1 }, now.Select(u => u.unit_id));
+		Assert.Equal(new[] { 1, 10, 1, 2 }, now.Select(u => u.unit_id));
 		GameUnit.RemoveUnit(now, 1);
-		Assert.Equal(new[] { 2, 3 }, ((GameUnit[])AssetT.GetField("gameUnit").GetValue(null)).Select(u => u.player_unit_id));
+		Assert.Equal(new[] { 2, 3, 4 }, ((GameUnit[])AssetT.GetField("gameUnit").GetValue(null)).Select(u => u.player_unit_id));
 		Assert.Null(GameUnit.GetUnit(now, 9));
 	}
 

@@ -87,11 +87,12 @@ public class WorksTests
     [Fact]
     public void DrillGroundTrainsAndGivesExp()
     {
-        using var g = Open(t => t.Server.State.rules["train_hour_seconds"] = 2);
+        using var g = Open(t => { t.Server.State.rules["train_hour_seconds"] = 2; B(t, 10).pos = 7; B(t, 6).pos = 8; });
         string plot = Plot(g, 10);
         g.Do("click " + plot, "click " + plot + "/DrillGround/Use");
         g.WaitFor("CharacterList/Unit(Clone)/tx_Level [Text] \"2\"");
         g.Do("click CharacterList/Unit", "click MM_UnitySelectCharacter/bt_OK");
+        Assert.Contains("Plot8/Norm(Clone)/tx_Title", g.Do("click Plot8", "screen")); // drawn after the trainees' portraits
         Assert.Equal(new[] { 4 }, B(g, 10).ext.training_units);
         Assert.Equal(3, P(g).Unit(4).status);
         g.WaitFor(plot + "/bt_Gain");
@@ -111,6 +112,7 @@ public class WorksTests
         g.Do("click " + plot, "click " + plot + "/Vortex/Use", "click MM_Food/GO_ItemList/Food", "click MsgBox/bt_OK");
         Assert.Equal(2, B(g, 2).status);
         g.WaitFor("002(Clone)/Tip(Clone)");
+        Assert.DoesNotContain(UpGameDataControl.OnTimer, t => t.Target is BuildListWindow w && w == null); // the old plots' windows
         Assert.DoesNotContain("refused", g.Do("click 002/Tip"));
         Assert.Contains("原来是一只迷路的耳鼠", Play(g, "新的妖怪加入了城镇"));
         Assert.Null(B(g, 3).ext.run_event);

@@ -87,6 +87,10 @@ public class StageControl : MonoBehaviour
         }
         yield return StartCoroutine(LoadStory(true, storyList, StoryName, unitList));
         LoadScene.Hide();
+        if (ErrorText != string.Empty)
+        {
+            yield break;
+        }
         StoryStage.IsPlay = true;
         stage.GetComponent<StoryStage>().onEnd += OnEnd;
         stage.GetComponent<StoryStage>().Begin(storyList);
@@ -97,7 +101,7 @@ public class StageControl : MonoBehaviour
         Debug.Log("开始加载：" + StoryName + ".json ...");
         yield return new WaitForEndOfFrame();
         yield return StartCoroutine(Asset.LoadAssetList("Story", null, new string[] { StoryName + ".json" }));
-        if (Asset.LoadGameObjectList.Count == 0)
+        if (Asset.LoadGameObjectList.Count == 0 || Asset.LoadGameObjectList[0] == null)
         {
             ShowError("错误：执行不存在的剧本");
         }
@@ -183,7 +187,10 @@ public class StageControl : MonoBehaviour
     private System.Collections.IEnumerator LoadCharacter(string CharacterName, Vector2 CharacterPosition)
     {
         if (CN[true, CharacterName] == string.Empty)
+        {
             ShowError("配置文件中角色不存在：" + CharacterName);
+            yield break;
+        }
         bool IsHave = false;
         if (! IsHave)
         {
@@ -285,6 +292,7 @@ public class StageControl : MonoBehaviour
     {
         for (int i = 0; i < transform.childCount; i++)
         {
+            Destroy(transform.GetChild(i).GetComponent<Camera>().targetTexture);
             Destroy(transform.GetChild(i).gameObject);
         }
         if (onStoryEnd != null && ErrorText == string.Empty)

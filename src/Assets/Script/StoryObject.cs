@@ -238,7 +238,14 @@ public class CharacterName
             {
                 if (C_Name[i] == Name)
                 {
-                    C_ID[i] = value;
+                    if (Target)
+                    {
+                        C_ID[i] = value;
+                    }
+                    else
+                    {
+                        C_Name[i] = value;
+                    }
                     break;
                 }
             }

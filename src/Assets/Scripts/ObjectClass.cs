@@ -293,7 +293,7 @@ public class GameUnit
             {
                 var GUL = new System.Collections.Generic.List<GameUnit> (sourceUnit);
                 GUL.Add (newUnit [j]);
-                Asset.gameUnit = GUL.ToArray ();
+                sourceUnit = Asset.gameUnit = GUL.ToArray ();
             }
         }
     }

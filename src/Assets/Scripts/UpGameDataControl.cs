@@ -442,7 +442,7 @@ public class UpGameDataControl : MonoBehaviour {
 		MsgBox msgBox = (LastMsgBox == null) ? MsgBox.NewMsgBox(true) : LastMsgBox;
 		msgBox.onMsgBoxClose = onMsgBoxClose;
 		yield return new WaitForEndOfFrame ();
-		WWW wwwGameData = new WWW ("http://lbs1.game.example" + PostPath, objData == null ? null : AES.Encrypt (JsonUtility.ToJson (new WWWPost.GetData ()), WWWPost.AESkeybytes, WWWPost.AESiv), WWWPost.header);
+		WWW wwwGameData = new WWW ("http://lbs1.game.example" + PostPath, objData == null ? null : AES.Encrypt (JsonUtility.ToJson (objData), WWWPost.AESkeybytes, WWWPost.AESiv), WWWPost.header);
 		yield return wwwGameData;
 		try{
 			if (wwwGameData.error == null) {
@@ -542,7 +542,7 @@ public class UpGameDataControl : MonoBehaviour {
 				try {
 					OnTimer [i] ();
 				} catch {
-					OnTimer.RemoveAt (i);
+					OnTimer.RemoveAt (i--);
 				}
 			}
 		}

@@ -98,7 +98,7 @@ public class StoryStage : MonoBehaviour       //剧情舞台
     {
         for (int i = 0; i < SL.storyObject.Count; i++)
         {
-            if (SL.storyObject[i].storyType == StoryType.选项)
+            if (SL.storyObject[i].storyType == StoryType.选项 || SL.storyObject[i].storyType == StoryType.条件)
             {
                 LoadAudio((StoryList)SL.storyObject[i]);
             }
@@ -243,6 +243,8 @@ public class StoryStage : MonoBehaviour       //剧情舞台
                     catch
                     {
                         Debug.Log("触摸区域参数错误：" + SO.storyText);
+                        GO_TouchObject.SetActive(false);
+                        IsOption = false;
                         Next();
                         break;
                     }

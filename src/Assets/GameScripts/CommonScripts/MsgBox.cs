@@ -11,7 +11,7 @@ public class MsgBox : MonoBehaviour
     public Text tx_Message;
     public Button bt_OK;
     public Button bt_Cancel;
-    private static bool IsBUG = false;
+    private bool IsBUG = false;
 
     int type;//0-text only,1-OK,2-OK-Cancel
     //============================
@@ -33,8 +33,8 @@ public class MsgBox : MonoBehaviour
 
     public static void CreateBUGMsgBox(string Text)
     {
-        IsBUG = true;
         MsgBox MsgBox = Instantiate(Resources.Load("Tool/MsgBox") as GameObject).GetComponent<MsgBox>();
+        MsgBox.IsBUG = true;
         MsgBox.Show(Text);
     }
 

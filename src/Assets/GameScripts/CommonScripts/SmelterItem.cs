@@ -15,6 +15,7 @@ public class SmelterItem : MonoBehaviour
     public void Ini(Sprite icon)
     {
         UseNumber = 0;
+        tx_UseNumber.text = UseNumber.ToString();
         tx_Name.text = Asset.objectText.GetItemName(gameItem.item_id);
         tx_Number.text = gameItem.count.ToString();
         im_Icon.sprite = icon;

@@ -24,6 +24,7 @@ public class UILoginButtonEvent : MonoBehaviour
 
     IEnumerator CheckLogin(string UserID, string UserPWD)
     {
+        IsLogin = false;
         //===================================
         MsgBox MsgBox = Instantiate(Resources.Load("Tool/MsgBox") as GameObject).GetComponent<MsgBox>();
         MsgBox.ShowOnlyText("正在登陆，请稍后...");
@@ -78,6 +79,7 @@ public class UILoginButtonEvent : MonoBehaviour
             catch (System.Exception Err)
             {
                 ErrMsg = "登陆失败：" + Err.Message;
+                MsgBox.CreateMsgBox(ErrMsg);
             }
         }
         else

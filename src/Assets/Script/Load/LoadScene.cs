@@ -72,7 +72,7 @@ public class LoadScene : MonoBehaviour
         transform.SetParent(GameObject.Find("TopPanel").transform, false);
         transform.GetComponent<UIWindow>().ShowWindow();
         UpGameDataControl.AddTimer(OnTimer);
-        StartCoroutine(ShowText(Asset.objectText.Tips[rnd.Next(Asset.objectText.Tips.Length - 1)]));
+        StartCoroutine(ShowText(Asset.objectText.Tips[rnd.Next(Asset.objectText.Tips.Length)]));
     }
 
     /// <summary>
@@ -97,7 +97,7 @@ public class LoadScene : MonoBehaviour
         if (cutTime >= CutTime)
         {
             cutTime = 0;
-            StartCoroutine(ShowText(Asset.objectText.Tips[rnd.Next(Asset.objectText.Tips.Length - 1)]));
+            StartCoroutine(ShowText(Asset.objectText.Tips[rnd.Next(Asset.objectText.Tips.Length)]));
         }
     }
 

@@ -796,6 +796,8 @@ public class MM_Build : MonoBehaviour
 									}
 								}
 							} 
+							Asset.BufferLoadAssetEnd ();
+							yield return StartCoroutine (Asset.BufferLoadAssetBegin ("Icon"));
 							GO_BLWDrillGround.GetComponent<MM_MBLW_DrillGround> ().Ini (gameBuilding [j], spList.ToArray (), ""); 
 							GO_BLWDrillGround.GetComponent<CanvasGroup> ().blocksRaycasts = false;
 							GO_BLWDrillGround.GetComponent<CanvasGroup> ().alpha = 0f;

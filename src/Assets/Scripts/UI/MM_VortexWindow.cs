@@ -43,6 +43,11 @@ public class MM_MBLW_Vortex : BuildListWindow
         UpGameDataControl.AddTimer(OnTimer);
     }
 
+    void OnDestroy()
+    {
+        UpGameDataControl.OnTimer.Remove(OnTimer);
+    }
+
     void OnTimer()
     {
         if (IsGain == false && StateID == 1)

@@ -90,6 +90,8 @@ public class StoryEdit : MonoBehaviour
         }
         catch (System.Exception Ex)
         {
+            sif_控制台文本 = if_控制台文本;
+            sGO_控制台 = GO_控制台;
             Log(Err.ToString() + "\n\n" + Ex.Message + "\n" + Ex.Source + "\n" + Ex.StackTrace);
         }
     }

@@ -65,7 +65,8 @@ public class MM_BuyFoodNumber : MonoBehaviour
 
 	private void OnNumberEndEdit(string Text)
 	{
-		this.Number = Convert.ToInt32(Text);
+		int number;
+		this.Number = int.TryParse(Text, out number) ? Math.Min(Math.Max(number, 1), 99) : 1;
 	}
 
 	private void OnOKClick()

@@ -638,6 +638,8 @@ public class MainMenu : MonoBehaviour
         {
             GameInitialize.SGO_GameBackground.SetActive(false);
 
+            if (GO_Appoint != null)
+                Destroy(GO_Appoint.transform.parent.parent.gameObject);
             GameObject GO = Instantiate(Prefab_Appoint);
 
             GO.SetActive(true);
@@ -769,7 +771,8 @@ public class MainMenu : MonoBehaviour
     void OnDestroy()
     {
         Debug.Log("DestroyMainMenu");
-        Destroy(GO_Appoint.transform.parent.parent.gameObject);
+        if (GO_Appoint != null)
+            Destroy(GO_Appoint.transform.parent.parent.gameObject);
         GameInitialize.SGO_GameBackground.SetActive(true);
         //主界面的窗体随主界面关闭（场景卸载时已找不到）
         GameObject GO_Window = GameObject.Find("MainMenuWindow");

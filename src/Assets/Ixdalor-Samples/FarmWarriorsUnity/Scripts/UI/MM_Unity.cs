@@ -208,7 +208,7 @@ public class MM_Unity : MonoBehaviour
 		{
 			UnityID -= 1;
 		}
-		else
+		else if (MaxPartyNumber > 0)
 		{
 			UnityID = MaxPartyNumber - 1;
 		}
@@ -231,7 +231,7 @@ public class MM_Unity : MonoBehaviour
 
 	void OnSkillClick()
 	{
-		if (gameUnit [0] != null)
+		if (gameUnit != null && gameUnit [0] != null)
 		{
 			MsgBox.CreateMsgBox (Asset.objectText.GetSkillText(gameUnit[0].unit_id - 1));
 		}
@@ -239,6 +239,10 @@ public class MM_Unity : MonoBehaviour
 
 	void OnOKClick()
 	{
+		if (gameUnit == null)
+		{
+			return;
+		}
 		if(gameUnit[0] == null)
 		{
 			MsgBox.CreateMsgBox ("该队伍并未指派队长");
