@@ -343,13 +343,13 @@ class Asset : MonoBehaviour
                 if (wwwBufferLoad!=null)
                 {
                     wwwBufferLoad.assetBundle.Unload(false);
+                    wwwBufferLoad = null;
                 }
             }
             catch
             {
                 wwwBufferLoad=null;
             }
-        wwwBufferLoad = null;
     }
     #endregion
     /// <summary>

@@ -243,9 +243,7 @@ public class StoryStage : MonoBehaviour       //剧情舞台
                     catch
                     {
                         Debug.Log("触摸区域参数错误：" + SO.storyText);
-                        GO_TouchObject.SetActive(false);
-                        IsOption = false;
-                        Next();
+                        OnTouchClick();
                         break;
                     }
                     GO_TouchObject.GetComponent<RectTransform>().anchoredPosition = new Vector2(TouchTarget[0], TouchTarget[1] * -1);
