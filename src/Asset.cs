@@ -218,7 +218,7 @@ class Asset : MonoBehaviour
     }
     #region LoadAssetList
     /// <summary>
-    /// 加载一个abz资源包内的多个资源
+    /// 加载一个AssetBundle资源包内的多个资源
     /// </summary>
     /// <param name="assetName">资源包名</param>
     /// <param name="gameObjectList">可选指定加载物品填入的物体保存列表</param>
@@ -300,7 +300,7 @@ class Asset : MonoBehaviour
         }
     }
     /// <summary>
-    /// 加载一个abz资源包内的多个资源(仅在缓冲池初始化之后使用)
+    /// 加载一个AssetBundle资源包内的多个资源(仅在缓冲池初始化之后使用)
     /// </summary>
     /// <param name="bufferGameObjectList">可选指定加载物品填入的物体保存列表</param>
     /// <param name="ObjectName">各个资源名填入null跳过赋值</param>

@@ -55,7 +55,7 @@ public class MM_Unity : MonoBehaviour
 		this.transform.GetComponent<UIWindow>().onWindowHided = OnWindowHided;
 
 		bt_Left.onClick.AddListener(OnLeftButtonClick);
-		bt_Right.onClick.AddListener(OnRightButtonClcik);
+		bt_Right.onClick.AddListener(OnRightButtonClick);
 		bt_Skill.onClick.AddListener(OnSkillClick);
 		bt_OK.onClick.AddListener(OnOKClick);
 		bt_Close.onClick.AddListener(OnCloseClick);
@@ -215,7 +215,7 @@ public class MM_Unity : MonoBehaviour
 		StartCoroutine (UpGameDataControl.ugdc.GetData (null, null, 0, UpGameData));
 	}
 
-	void OnRightButtonClcik()
+	void OnRightButtonClick()
 	{
 		Debug.Log (MaxPartyNumber);
 		if(UnityID < MaxPartyNumber - 1)

@@ -64,12 +64,12 @@ public class AssetName
         return null;
     }
 }
-public class AssetBunldesList
+public class AssetBundlesList
 {
     public string[] AssetName;
     public int[] AssetVersions;
 
-    public AssetBunldesList(string[] assetName, int[] assetVersions)
+    public AssetBundlesList(string[] assetName, int[] assetVersions)
     {
         this.AssetName = assetName;
         this.AssetVersions = assetVersions;

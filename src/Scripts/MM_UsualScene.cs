@@ -169,7 +169,7 @@ public class MM_UsualScene : MonoBehaviour {
 		Destroy (gameObject);
 	}
 
-	private void OnFloorFastNeedMsgBoxClose (bool isCancel) {
+	private void OnExploreFastNeedMsgBoxClose (bool isCancel) {
 		if (!isCancel) {
 			StartCoroutine (
 				UpGameDataControl.ugdc.GetData (
@@ -216,7 +216,7 @@ public class MM_UsualScene : MonoBehaviour {
 			);
 		} else {
 			GO_ShowWindow = MainMenu.ShowNeedMsgBox (response.fast_build.need.ToString (), "0:0", 2, 3);
-			GO_ShowWindow.GetComponent<MM_NeedMsgBox> ().onNeedMsgBoxClose = OnFloorFastNeedMsgBoxClose;
+			GO_ShowWindow.GetComponent<MM_NeedMsgBox> ().onNeedMsgBoxClose = OnExploreFastNeedMsgBoxClose;
 		}
 
 		yield return new WaitForEndOfFrame ();

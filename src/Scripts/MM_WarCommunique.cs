@@ -58,11 +58,11 @@ public class MM_WarCommunique : MonoBehaviour {
 			}
 
 			StoryStage.OtherBackground = Asset.gameDefineMaps[MapID].display.background;
-			GameUnit LunaUnit = GameUnit.GetUnit (Asset.gameUnit, party.units[0]);
+			GameUnit CaptainUnit = GameUnit.GetUnit (Asset.gameUnit, party.units[0]);
 			if (exploreResult.unit.Length > 0) {
 				if (eventResult == null || eventResult.run_event == null || eventResult.run_event.story == null) {
 					Debug.Log ("----------------------1----------------------");
-					StageControl.CreateStage (LunaUnit.unit_id.ToString ("000") + ((LunaUnit.evo_step == 0) ? "yguilai" : "guilai"), null, OnStoryEnd);
+					StageControl.CreateStage (CaptainUnit.unit_id.ToString ("000") + ((CaptainUnit.evo_step == 0) ? "yguilai" : "guilai"), null, OnStoryEnd);
 				} else {
 					Debug.Log (JsonUtility.ToJson(eventResult));
 					Debug.Log ("----------------------2----------------------");
@@ -71,7 +71,7 @@ public class MM_WarCommunique : MonoBehaviour {
 			} else {
 				if (eventResult == null || eventResult.run_event == null || eventResult.run_event.story == null) {
 					Debug.Log ("---------------------3----------------------");
-					StageControl.CreateStage (LunaUnit.unit_id.ToString ("000") + ((LunaUnit.evo_step == 0) ? "yguilai" : "guilai"), null);
+					StageControl.CreateStage (CaptainUnit.unit_id.ToString ("000") + ((CaptainUnit.evo_step == 0) ? "yguilai" : "guilai"), null);
 				} else {
 					Debug.Log ("----------------------4----------------------");
 					StageControl.CreateStage (eventResult.run_event.story, eventResult.run_event.units);
@@ -96,10 +96,10 @@ public class MM_WarCommunique : MonoBehaviour {
 	private void SetWarText (int ID) {
 		for (int i = 0; i < warText.Length; i++) {
 			if (i < ID) {
-				Text GO_WarText = Instantiate<GameObject> (Prefab_WarText).GetComponent<Text> ();
-				GO_WarText.text += (warText[i] + "\n\n");
-				GO_WarText.transform.SetParent (GO_TextList.transform, false);
-				GO_WarText.gameObject.SetActive (true);
+				Text tx_WarText = Instantiate<GameObject> (Prefab_WarText).GetComponent<Text> ();
+				tx_WarText.text += (warText[i] + "\n\n");
+				tx_WarText.transform.SetParent (GO_TextList.transform, false);
+				tx_WarText.gameObject.SetActive (true);
 			} else {
 				break;
 			}

@@ -189,7 +189,7 @@ public class TownTests
 		GameBuild.UpdateBuild(town, new Building { player_building_id = 7, floor = 1, pos = 2, level = 2 });
 		GameBuild.UpdateBuild(town, B(3, 2, 2));
 		Assert.Equal(new[] { 1, 7, 3 }, town.buildings.Select(b => b.player_building_id));
-		GameBuild.RemvoeBuild(town, 7);
+		GameBuild.RemoveBuild(town, 7);
 		Assert.Equal(new[] { 1, 3 }, town.buildings.Select(b => b.player_building_id));
 	}
 

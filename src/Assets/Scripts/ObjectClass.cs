@@ -358,7 +358,7 @@ public class GameBuild
         }
     }
 
-    public static void RemvoeBuild(GameBuild sourceBuild, int playerBuildingID)
+    public static void RemoveBuild(GameBuild sourceBuild, int playerBuildingID)
     {
         System.Collections.Generic.List<Building> GBL = new System.Collections.Generic.List<Building>(sourceBuild.buildings);
         for (int i = 0; i < GBL.Count; i++)

@@ -274,13 +274,13 @@ public class UpGameDataControl : MonoBehaviour {
     /// 更新剧情
     /// </summary>
     public static IEnumerator UGD_GameStageMap() {
-        WWW wwwGameBuilding = new WWW("http://lbs1.game.example/game/stage/map", AES.Encrypt(JsonUtility.ToJson(new WWWPost.GetData()), WWWPost.AESkeybytes, WWWPost.AESiv), WWWPost.header);
-        yield return wwwGameBuilding;
+        WWW wwwGameStageMap = new WWW("http://lbs1.game.example/game/stage/map", AES.Encrypt(JsonUtility.ToJson(new WWWPost.GetData()), WWWPost.AESkeybytes, WWWPost.AESiv), WWWPost.header);
+        yield return wwwGameStageMap;
         try
         {
-            if (!UpGameDataControl.CheckWWWLoadIsError(wwwGameBuilding.error))
+            if (!UpGameDataControl.CheckWWWLoadIsError(wwwGameStageMap.error))
             {
-                WWWPost.Response getStage = JsonUtility.FromJson<WWWPost.Response>(AES.Decrypt(wwwGameBuilding.text, WWWPost.AESkeybytes, WWWPost.AESiv));
+                WWWPost.Response getStage = JsonUtility.FromJson<WWWPost.Response>(AES.Decrypt(wwwGameStageMap.text, WWWPost.AESkeybytes, WWWPost.AESiv));
                 getStage.Update();
                 WWWLoadErrorID = getStage.status;
                 if (getStage.status != 1)
@@ -308,13 +308,13 @@ public class UpGameDataControl : MonoBehaviour {
     /// 更新剧情
     /// </summary>
     public static IEnumerator UGD_GameStage() {
-        WWW wwwGameBuilding = new WWW("http://lbs1.game.example/game/stage", AES.Encrypt(JsonUtility.ToJson(new WWWPost.GetData()), WWWPost.AESkeybytes, WWWPost.AESiv), WWWPost.header);
-		yield return wwwGameBuilding;
+        WWW wwwGameStage = new WWW("http://lbs1.game.example/game/stage", AES.Encrypt(JsonUtility.ToJson(new WWWPost.GetData()), WWWPost.AESkeybytes, WWWPost.AESiv), WWWPost.header);
+		yield return wwwGameStage;
 		try
 		{
-			if (!UpGameDataControl.CheckWWWLoadIsError (wwwGameBuilding.error)) {
-                Debug.Log(AES.Decrypt(wwwGameBuilding.text, WWWPost.AESkeybytes, WWWPost.AESiv));
-				WWWPost.Response getStage = JsonUtility.FromJson<WWWPost.Response> (AES.Decrypt (wwwGameBuilding.text, WWWPost.AESkeybytes, WWWPost.AESiv));
+			if (!UpGameDataControl.CheckWWWLoadIsError (wwwGameStage.error)) {
+                Debug.Log(AES.Decrypt(wwwGameStage.text, WWWPost.AESkeybytes, WWWPost.AESiv));
+				WWWPost.Response getStage = JsonUtility.FromJson<WWWPost.Response> (AES.Decrypt (wwwGameStage.text, WWWPost.AESkeybytes, WWWPost.AESiv));
 				getStage.Update ();
 				WWWLoadErrorID = getStage.status;
 				if (getStage.status != 1) {
@@ -564,12 +564,12 @@ public class UpGameDataControl : MonoBehaviour {
     /// <summary>
     /// 数据错误代码
     /// </summary>
-	public static bool CheckWWWLoadIsError(string wwwLoad){
+	public static bool CheckWWWLoadIsError(string wwwError){
 		WWWLoadError = string.Empty;
-		if (wwwLoad == null) {
+		if (wwwError == null) {
 			return false;
 		}
-		WWWLoadError = GetErrorText (wwwLoad);
+		WWWLoadError = GetErrorText (wwwError);
 		return true;
 	}
 

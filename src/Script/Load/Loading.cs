@@ -65,8 +65,8 @@ public class Loading : MonoBehaviour
         Asset.SetBGMVolume(MM_Other.BGM);
         Asset.SetEffectVolume(MM_Other.Effect);
 
-        transform.GetComponent<UIWindow>().onWindowShowed = OnWindowShow;
-        transform.GetComponent<UIWindow>().onWindowHided = OnWindowHide;
+        transform.GetComponent<UIWindow>().onWindowShowed = OnWindowShowed;
+        transform.GetComponent<UIWindow>().onWindowHided = OnWindowHided;
     }
 
     /// <summary>
@@ -240,7 +240,7 @@ public class Loading : MonoBehaviour
     /// <summary>
     /// 窗口显示之后
     /// </summary>
-    private void OnWindowShow()
+    private void OnWindowShowed()
     {
         Debug.Log("OnWindowShow");
         WWWPost.client_id = PlayerPrefs.GetString("client_id");
@@ -257,7 +257,7 @@ public class Loading : MonoBehaviour
     /// <summary>
     /// 窗口关闭之后
     /// </summary>
-    private void OnWindowHide()
+    private void OnWindowHided()
     {
         WWWPost.auto_token = PlayerPrefs.GetString("auto_token");
         WWWPost.auto_username = PlayerPrefs.GetString("auto_username");

@@ -181,7 +181,7 @@ public class UILoginButtonEvent : MonoBehaviour
         {
             if(IsLoadMainMenu)
             {
-                // 判断是否为搞别战斗
+                // 判断是否为告别战斗
                 if (Asset.gamePlayerData.player.status == 5)
                 {
                     StageControl.CreateStage("gaobie", null, OnGaoBieStoryEnd);

@@ -209,9 +209,9 @@ public class MM_Build : MonoBehaviour
 		}
 	}
 
-	void OnNeedMsgBoxClose (bool isCencel)
+	void OnNeedMsgBoxClose (bool isCancel)
 	{
-		if (isCencel == false) {
+		if (isCancel == false) {
 			if (SelectType == 1) {
 				StartCoroutine (UpGameDataControl.ugdc.GetData (
 					"/game/building/build/upgrade", 
@@ -700,13 +700,13 @@ public class MM_Build : MonoBehaviour
 
 						switch (gameBuilding [j].building_id) {
 						case 1:
-							GameObject GO_BLWincopia = Instantiate (Prefab_BuildListWindowCornucopia) as GameObject;
-							GO_BLWincopia.transform.SetParent (GO_Build.transform.GetChild (i), false);
-							GO_BLWincopia.GetComponent<CanvasGroup> ().blocksRaycasts = false;
-							GO_BLWincopia.GetComponent<CanvasGroup> ().alpha = 0f;
-							GO_BLWincopia.GetComponent<MM_MBLW_Cornucopia> ().Ini ("", "", 0); 
-							GO_BLWincopia.SetActive (true);
-							GO_Build.transform.GetChild (i).GetComponent<BuildListButton> ().Child = GO_BLWincopia;
+							GameObject GO_BLWCornucopia = Instantiate (Prefab_BuildListWindowCornucopia) as GameObject;
+							GO_BLWCornucopia.transform.SetParent (GO_Build.transform.GetChild (i), false);
+							GO_BLWCornucopia.GetComponent<CanvasGroup> ().blocksRaycasts = false;
+							GO_BLWCornucopia.GetComponent<CanvasGroup> ().alpha = 0f;
+							GO_BLWCornucopia.GetComponent<MM_MBLW_Cornucopia> ().Ini ("", "", 0); 
+							GO_BLWCornucopia.SetActive (true);
+							GO_Build.transform.GetChild (i).GetComponent<BuildListButton> ().Child = GO_BLWCornucopia;
 							break;
 						case 2:
 							GameObject GO_BLWvortex = Instantiate (Prefab_BuildListWindowVortex) as GameObject;
@@ -787,11 +787,11 @@ public class MM_Build : MonoBehaviour
 									for (int n = 0; n < gameBuilding [j].ext.training_units.Length; n++) {
 										int UnitID = gameBuilding [j].ext.training_units [n];
 										if (UnitID != 0) {
-											List<Object> portaitObjectList = new List<Object> ();
+											List<Object> portraitObjectList = new List<Object> ();
 											GameUnit gu = GameUnit.GetUnit (Asset.gameUnit, UnitID);
-											yield return StartCoroutine (Asset.BufferLoadAssetList (portaitObjectList, new string[]{ gu.unit_id.ToString ("000") + (gu.evo_step == 0 ? "y.png" : ".png") }));
-											Texture2D icon_T2DPortait = (Texture2D)portaitObjectList [0];
-											spList.Add (Sprite.Create (icon_T2DPortait, new Rect (0f, 0f, icon_T2DPortait.width, icon_T2DPortait.height), Vector2.zero));
+											yield return StartCoroutine (Asset.BufferLoadAssetList (portraitObjectList, new string[]{ gu.unit_id.ToString ("000") + (gu.evo_step == 0 ? "y.png" : ".png") }));
+											Texture2D icon_T2DPortrait = (Texture2D)portraitObjectList [0];
+											spList.Add (Sprite.Create (icon_T2DPortrait, new Rect (0f, 0f, icon_T2DPortrait.width, icon_T2DPortrait.height), Vector2.zero));
 										}
 									}
 								}

@@ -112,9 +112,9 @@ public class BuildListWindow : MonoBehaviour
         }
     }
 
-    public void OnNeedMsgBoxClose(bool isCencel)
+    public void OnNeedMsgBoxClose(bool isCancel)
     {
-        if (!isCencel)
+        if (!isCancel)
         {
             StartCoroutine(UpGameDataControl.ugdc.GetData("/game/building/build/finish", SetBuildAccomplish, new WWWPost.BuildAccomplish(gamebuilding.player_building_id, 1), null, false, null));
         }
@@ -122,7 +122,7 @@ public class BuildListWindow : MonoBehaviour
 
     IEnumerator BuildDismantle(WWWPost.Response response, MsgBox msgBox)
     {
-        GameBuild.RemvoeBuild (Asset.gameBuild, this.gamebuilding.player_building_id);
+        GameBuild.RemoveBuild (Asset.gameBuild, this.gamebuilding.player_building_id);
         transform.parent.GetComponent<BuildListButton>().Parent.GetComponent<MM_Build>().RemoveBuild(transform.parent.GetSiblingIndex());
 
         yield return new WaitForEndOfFrame();

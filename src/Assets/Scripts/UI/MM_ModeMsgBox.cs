@@ -10,7 +10,7 @@ public class MM_ModeMsgBox : MonoBehaviour
     public Button bt_OK, bt_Cancel;
 
     public GameObject toggleGroup;
-    int[] RetrunID = { 0, 1, 3, 12, 48 };
+    int[] ReturnHours = { 0, 1, 3, 12, 48 };
 
     void Start()
     {
@@ -22,18 +22,18 @@ public class MM_ModeMsgBox : MonoBehaviour
 
     void OnOKClick()
     {
-        int ItemID = 0;
+        int Hours = 0;
         for (int i = 0; i < toggleGroup.transform.childCount; i++)
         {
             if (toggleGroup.transform.GetChild(i).GetComponent<Toggle>().isOn)
             {
-                ItemID = RetrunID[i];
+                Hours = ReturnHours[i];
                 break;
             }
         }
         if (onModeMsgBoxClose != null)
         {
-            onModeMsgBoxClose(false, ItemID);
+            onModeMsgBoxClose(false, Hours);
         }
 
         transform.GetComponent<UIWindow>().HideWindow();

@@ -20,7 +20,7 @@ public class MM_Other : MonoBehaviour
     {
         IsSetAudio = false;
 
-        bt_ChangeName.onClick.AddListener(OnChangeNameClikc);
+        bt_ChangeName.onClick.AddListener(OnChangeNameClick);
         bt_SetAudio.onClick.AddListener(OnSetAudioClick);
         bt_OutLogin.onClick.AddListener(OnOutLoginClick);
         bt_Exit.onClick.AddListener(OnExitClick);
@@ -40,7 +40,7 @@ public class MM_Other : MonoBehaviour
         GetComponent<UIWindow>().onWindowHided = OnWindowHided;
     }
 
-    void OnChangeNameClikc()
+    void OnChangeNameClick()
     {
         StartCoroutine(CreateInputName());
     }

@@ -530,7 +530,7 @@ public class StoryEdit : MonoBehaviour
 
     bool CheckStory(StoryList SL)
     {
-        bool CheakCha = false;
+        bool CheckCha = false;
         if (SL.storyObject.Count < 1)
         {
             LogError(SL.storyText, -1, "列表为空！");
@@ -544,17 +544,17 @@ public class StoryEdit : MonoBehaviour
                 case StoryType.对话:
                     StoryDialogue SD = (StoryDialogue)SL.storyObject[i];
 
-                    CheakCha = false;
+                    CheckCha = false;
                     for (int j = 0; j < 出场角色列表.Count; j++)
                     {
                         if (出场角色列表[j] == SD.storySayer)
                         {
-                            CheakCha = true;
+                            CheckCha = true;
                             break;
                         }
                     }
 
-                    if (!CheakCha && SD.storySayer != "玩家" && SD.storySayer != "...")
+                    if (!CheckCha && SD.storySayer != "玩家" && SD.storySayer != "...")
                     {
                         LogError(SL.storyText, i, "出场人物列表内不存在 " + SD.storySayer + " 此人！");
                         return false;
@@ -577,8 +577,8 @@ public class StoryEdit : MonoBehaviour
                         return false;
                     }
 
-                    CheakCha = CheckStory(SSL);
-                    if (!CheakCha) { return false; }
+                    CheckCha = CheckStory(SSL);
+                    if (!CheckCha) { return false; }
 
                     break;
                 case StoryType.触摸区域:

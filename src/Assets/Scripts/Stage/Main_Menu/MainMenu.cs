@@ -609,8 +609,8 @@ public class MainMenu : MonoBehaviour
     {
         try
         {
-            string Directroy = "Assets/Resources/Live2D/" + Name + "/" + Name + "_zhu" + Friendly + ".model.json";
-            GO_Appoint.GetComponent<LAppModelProxy>().path = Directroy;
+            string ModelPath = "Assets/Resources/Live2D/" + Name + "/" + Name + "_zhu" + Friendly + ".model.json";
+            GO_Appoint.GetComponent<LAppModelProxy>().path = ModelPath;
             GO_Appoint.GetComponent<LAppModelProxy>().Load();
             GO_Appoint.GetComponent<LAppModelProxy>().model.StartPreloadingAudio();
             GO_Appoint.GetComponent<AudioSource>().volume = MM_Other.Voice;
