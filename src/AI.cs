@@ -63,8 +63,7 @@ public class AI : MonoBehaviour
     /// GetRandomNumber：随机数
     /// </summary>
     public static int GetRandomNumber() {
-        var ran = Guid.NewGuid().GetHashCode();
-        return ran;
+        return Guid.NewGuid().GetHashCode();
     }
 
     /// <summary>

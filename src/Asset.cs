@@ -145,7 +145,7 @@ class Asset : MonoBehaviour
         string[] AssetList = wwwLoad.assetBundle.GetAllAssetNames();
         for (int i = 0; i < AssetList.Length; i++)
         {
-            AssetLoadProgress = (float)i / (float)AssetList.Length;
+            AssetLoadProgress = (float)i / AssetList.Length;
             if (onAssetLoading != null)
             {
                 onAssetLoading(AssetLoadProgress);
@@ -180,7 +180,7 @@ class Asset : MonoBehaviour
         string[] AssetList = wwwLoad.assetBundle.GetAllAssetNames();
         for (int i = 0; i < AssetList.Length; i++)
         {
-            AssetLoadProgress = (float)i / (float)AssetList.Length;
+            AssetLoadProgress = (float)i / AssetList.Length;
             if (onAssetLoading != null)
             {
                 onAssetLoading(AssetLoadProgress);
@@ -242,7 +242,7 @@ class Asset : MonoBehaviour
             LoadGameObjectList.Clear();
             for (int i = 0; i < ObjectName.Length; i++)
             {
-                AssetLoadProgress = (float)i / (float)ObjectName.Length;
+                AssetLoadProgress = (float)i / ObjectName.Length;
                 if (onAssetLoading != null)
                 {
                     onAssetLoading(AssetLoadProgress);
@@ -442,8 +442,7 @@ class Asset : MonoBehaviour
     /// <returns>DateTime时间格式</returns>
     public static DateTime UnixTimestampToDateTime(long timestamp)
     {
-        DateTime kind = new DateTime();
-        var start = new DateTime(1970, 1, 1, 8, 0, 0, kind.Kind);
+        var start = new DateTime(1970, 1, 1, 8, 0, 0, DateTimeKind.Unspecified);
         return start.AddSeconds(timestamp);
     }
     public static string SecondToTimeMinute(long second)
@@ -499,35 +498,34 @@ class Asset : MonoBehaviour
     /// <summary>对单位数组元素进行排序</summary>
     /// <param name="sortType">排序类型</param>
     public static GameUnit[] SortUnit(GameUnit[] sourceUnit,SortType sortType) {
-        GameUnit[] gameunit = sourceUnit;
         switch (sortType)
         {
             case SortType.ID:
-                Array.Sort(gameunit, (GameUnit GU1, GameUnit GU2) => GU1.unit_id.CompareTo(GU2.unit_id));
+                Array.Sort(sourceUnit, (GameUnit GU1, GameUnit GU2) => GU1.unit_id.CompareTo(GU2.unit_id));
                 break;
             case SortType.Element:
-                Array.Sort(gameunit, (GameUnit GU1, GameUnit GU2) => GU1.element.CompareTo(GU2.element));
+                Array.Sort(sourceUnit, (GameUnit GU1, GameUnit GU2) => GU1.element.CompareTo(GU2.element));
                 break;
             case SortType.GetTime:
-                Array.Sort(gameunit, (GameUnit GU1, GameUnit GU2) => GU1.finished_at.CompareTo(GU2.finished_at));
+                Array.Sort(sourceUnit, (GameUnit GU1, GameUnit GU2) => GU1.finished_at.CompareTo(GU2.finished_at));
                 break;
             case SortType.Star:
-                Array.Sort(gameunit, (GameUnit GU1, GameUnit GU2) => GU2.star.CompareTo(GU1.star));
+                Array.Sort(sourceUnit, (GameUnit GU1, GameUnit GU2) => GU2.star.CompareTo(GU1.star));
                 break;
             case SortType.Friendly:
-                Array.Sort(gameunit, (GameUnit GU1, GameUnit GU2) => GU2.friendly.CompareTo(GU1.friendly));
+                Array.Sort(sourceUnit, (GameUnit GU1, GameUnit GU2) => GU2.friendly.CompareTo(GU1.friendly));
                 break;
             case SortType.Level:
-                Array.Sort(gameunit, (GameUnit GU1, GameUnit GU2) => GU2.level.CompareTo(GU1.level));
+                Array.Sort(sourceUnit, (GameUnit GU1, GameUnit GU2) => GU2.level.CompareTo(GU1.level));
                 break;
             case SortType.Childhood:
-                Array.Sort(gameunit, (GameUnit GU1, GameUnit GU2) => GU1.evo_step.CompareTo(GU2.evo_step));
+                Array.Sort(sourceUnit, (GameUnit GU1, GameUnit GU2) => GU1.evo_step.CompareTo(GU2.evo_step));
                 break;
             case SortType.Adult:
-                Array.Sort(gameunit, (GameUnit GU1, GameUnit GU2) => GU2.evo_step.CompareTo(GU1.evo_step));
+                Array.Sort(sourceUnit, (GameUnit GU1, GameUnit GU2) => GU2.evo_step.CompareTo(GU1.evo_step));
                 break;
         }
-        return gameunit;
+        return sourceUnit;
     }
     #endregion
 }

@@ -21,7 +21,7 @@ public class CharacterLive2DList
 
     public CharacterLive2DList()
     {
-        CharacterName = new List<string>(); ;
+        CharacterName = new List<string>();
         CharacterLive2D = new List<GameObject>();
         CharacterLive2DModel = new List<GameObject>();
     }

@@ -1,6 +1,5 @@
 using System.Collections;
 using UnityEngine;
-using UnityEngine.Events;
 using UnityEngine.UI;
 
 /// <summary>
@@ -24,7 +23,7 @@ public class EMail : MonoBehaviour
 
 	private void Start()
 	{
-		((UnityEvent)this.bt_Receive.onClick).AddListener(new UnityAction(this.OnReceiveClick));
+		this.bt_Receive.onClick.AddListener(this.OnReceiveClick);
 	}
 
 	public void Ini()
@@ -50,7 +49,7 @@ public class EMail : MonoBehaviour
 
 	private void OnReceiveClick()
 	{
-		base.StartCoroutine(UpGameDataControl.ugdc.GetData("/game/mail/receive", new UpGameDataControl.OnGetData(this.Receive), new WWWPost.SetMail(WWWPost.player_id, WWWPost.client_id, WWWPost.auth_key, WWWPost.access_token, this.gameMail.mail_id), null, false, null));
+		base.StartCoroutine(UpGameDataControl.ugdc.GetData("/game/mail/receive", this.Receive, new WWWPost.SetMail(WWWPost.player_id, WWWPost.client_id, WWWPost.auth_key, WWWPost.access_token, this.gameMail.mail_id), null, false, null));
 	}
 
 	private IEnumerator Receive(WWWPost.Response response, MsgBox msgBox)
@@ -60,6 +59,5 @@ public class EMail : MonoBehaviour
 		yield return new WaitForEndOfFrame();
 		msgBox.Hide();
 		UnityEngine.Object.Destroy(base.gameObject);
-		yield break;
 	}
 }

@@ -1,6 +1,5 @@
 using System.Collections;
 using UnityEngine;
-using UnityEngine.Events;
 using UnityEngine.UI;
 
 public class MM_BuildBlueprint : MonoBehaviour
@@ -24,10 +23,10 @@ public class MM_BuildBlueprint : MonoBehaviour
 	private void Start()
 	{
 		this.SelectButtonIndex = -1;
-		((UnityEvent)this.bt_Close.onClick).AddListener(new UnityAction(this.OnCloseClick));
-		base.GetComponent<UIWindow>().onWindowHide = new UIWindow.OnWindowHide(this.OnWindowHide);
-		base.GetComponent<UIWindow>().onWindowHided = new UIWindow.OnWindowHided(this.OnWindowHided);
-		base.StartCoroutine(UpGameDataControl.ugdc.GetData(null, new UpGameDataControl.OnUpItemData(UpGameDataControl.UGD_GameItem), 4, new UpGameDataControl.OnGetData(this.UpGameData)));
+		this.bt_Close.onClick.AddListener(this.OnCloseClick);
+		base.GetComponent<UIWindow>().onWindowHide = this.OnWindowHide;
+		base.GetComponent<UIWindow>().onWindowHided = this.OnWindowHided;
+		base.StartCoroutine(UpGameDataControl.ugdc.GetData(null, UpGameDataControl.UGD_GameItem, 4, this.UpGameData));
 	}
 
 	private IEnumerator UpGameData(WWWPost.Response response, MsgBox msgBox)
@@ -43,11 +42,10 @@ public class MM_BuildBlueprint : MonoBehaviour
 			BB.gameObject.SetActive(true);
 			i++;
 		}
-		this.BuildBlueprintList.GetComponent<RectTransform>().sizeDelta = new Vector2((float)((Mathf.CeilToInt((float)Asset.gameBlueprintItem.Length / 2f) >= 5) ? (174 * Mathf.CeilToInt((float)Asset.gameBlueprintItem.Length / 2f)) : 870), 353f);
+		this.BuildBlueprintList.GetComponent<RectTransform>().sizeDelta = new Vector2((Mathf.CeilToInt(Asset.gameBlueprintItem.Length / 2f) >= 5) ? (174 * Mathf.CeilToInt(Asset.gameBlueprintItem.Length / 2f)) : 870, 353f);
 		this.BuildBlueprintList.GetComponent<RectTransform>().anchoredPosition = new Vector2(0f, 0f);
 		yield return new WaitForEndOfFrame();
 		msgBox.Hide();
-		yield break;
 	}
 
 	private void OnCloseClick()

@@ -9,11 +9,11 @@ public class MM_Bulletin : MonoBehaviour
 
 	private void Start()
 	{
-		base.transform.GetComponent<UIWindow>().onWindowHided = new UIWindow.OnWindowHided(this.OnWindowHided);
+		base.transform.GetComponent<UIWindow>().onWindowHided = this.OnWindowHided;
 		base.StartCoroutine(UpGameDataControl.ugdc.GetData(new UpGameDataControl.OnUpData[]
 		{
-			new UpGameDataControl.OnUpData(UpGameDataControl.UGD_GameNotice)
-		}, null, 0, new UpGameDataControl.OnGetData(this.UpGameData)));
+			UpGameDataControl.UGD_GameNotice
+		}, null, 0, this.UpGameData));
 	}
 
 	private IEnumerator UpGameData(WWWPost.Response response, MsgBox msgBox)
@@ -27,11 +27,10 @@ public class MM_Bulletin : MonoBehaviour
 			bulletin.Ini();
 			i++;
 		}
-		this.GO_NoticeList.GetComponent<RectTransform>().sizeDelta = new Vector2(870f, (float)((Asset.gameNotice.Length >= 3) ? (125 * Asset.gameNotice.Length) : 375));
+		this.GO_NoticeList.GetComponent<RectTransform>().sizeDelta = new Vector2(870f, (Asset.gameNotice.Length >= 3) ? (125 * Asset.gameNotice.Length) : 375);
 		this.GO_NoticeList.GetComponent<RectTransform>().anchoredPosition = new Vector2(0f, 0f);
 		yield return new WaitForEndOfFrame();
 		msgBox.Hide();
-		yield break;
 	}
 
 	private void OnWindowHided()

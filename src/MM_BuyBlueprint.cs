@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using UnityEngine.Events;
 using UnityEngine.UI;
 
 public class MM_BuyBlueprint : MonoBehaviour
@@ -17,9 +16,9 @@ public class MM_BuyBlueprint : MonoBehaviour
 
 	private void Start()
 	{
-		((UnityEvent)this.bt_Buy.onClick).AddListener(new UnityAction(this.OnBuyClick));
-		((UnityEvent)this.bt_Cancel.onClick).AddListener(new UnityAction(this.OnCancelClick));
-		base.transform.GetComponent<UIWindow>().onWindowHided = new UIWindow.OnWindowHided(this.OnWindowHided);
+		this.bt_Buy.onClick.AddListener(this.OnBuyClick);
+		this.bt_Cancel.onClick.AddListener(this.OnCancelClick);
+		base.transform.GetComponent<UIWindow>().onWindowHided = this.OnWindowHided;
 	}
 
 	private void OnBuyClick()

@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using UnityEngine.Events;
 using UnityEngine.UI;
 
 public class MM_BuyFoodNumber : MonoBehaviour
@@ -56,11 +55,11 @@ public class MM_BuyFoodNumber : MonoBehaviour
 
 	private void Start()
 	{
-		((UnityEvent)this.bt_OK.onClick).AddListener(new UnityAction(this.OnOKClick));
-		((UnityEvent)this.bt_Add.onClick).AddListener(new UnityAction(this.OnAddClick));
-		((UnityEvent)this.bt_Minus.onClick).AddListener(new UnityAction(this.OnMinusClick));
-		((UnityEvent<string>)this.tx_Number.onEndEdit).AddListener(new UnityAction<string>(this.OnNumberEndEdit));
-		base.transform.GetComponent<UIWindow>().onWindowHided = new UIWindow.OnWindowHided(this.OnWindowHided);
+		this.bt_OK.onClick.AddListener(this.OnOKClick);
+		this.bt_Add.onClick.AddListener(this.OnAddClick);
+		this.bt_Minus.onClick.AddListener(this.OnMinusClick);
+		this.tx_Number.onEndEdit.AddListener(this.OnNumberEndEdit);
+		base.transform.GetComponent<UIWindow>().onWindowHided = this.OnWindowHided;
 	}
 
 	private void OnNumberEndEdit(string Text)

@@ -10,9 +10,9 @@ public class MM_Character : MonoBehaviour
 
 	private void Start()
 	{
-		base.GetComponent<UIWindow>().onWindowShowed = new UIWindow.OnWindowShowed(this.OnWindowShowed);
-		base.GetComponent<UIWindow>().onWindowHide = new UIWindow.OnWindowHide(this.OnWindowHide);
-		base.GetComponent<UIWindow>().onWindowHided = new UIWindow.OnWindowHided(this.OnWindowHided);
+		base.GetComponent<UIWindow>().onWindowShowed = this.OnWindowShowed;
+		base.GetComponent<UIWindow>().onWindowHide = this.OnWindowHide;
+		base.GetComponent<UIWindow>().onWindowHided = this.OnWindowHided;
 	}
 
 	private void OnWindowShowed()

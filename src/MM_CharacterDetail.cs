@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using UnityEngine;
-using UnityEngine.Events;
 using UnityEngine.UI;
 
 public class MM_CharacterDetail : MonoBehaviour
@@ -95,13 +94,13 @@ public class MM_CharacterDetail : MonoBehaviour
 
 	private void Start()
 	{
-		((UnityEvent)this.bt_Dismiss.onClick).AddListener(new UnityAction(this.OnDismissClick));
-		((UnityEvent)this.bt_Lock.onClick).AddListener(new UnityAction(this.OnLockClick));
-		((UnityEvent)this.bt_unLock.onClick).AddListener(new UnityAction(this.OnUnLockClick));
-		((UnityEvent)this.bt_Evolution.onClick).AddListener(new UnityAction(this.OnEvolutionClick));
-		((UnityEvent)this.bt_Gift.onClick).AddListener(new UnityAction(this.OnGiftClick));
-		base.GetComponent<UIWindow>().onWindowHide = new UIWindow.OnWindowHide(this.OnWindowHide);
-		base.GetComponent<UIWindow>().onWindowHided = new UIWindow.OnWindowHided(this.OnWindowHided);
+		this.bt_Dismiss.onClick.AddListener(this.OnDismissClick);
+		this.bt_Lock.onClick.AddListener(this.OnLockClick);
+		this.bt_unLock.onClick.AddListener(this.OnUnLockClick);
+		this.bt_Evolution.onClick.AddListener(this.OnEvolutionClick);
+		this.bt_Gift.onClick.AddListener(this.OnGiftClick);
+		base.GetComponent<UIWindow>().onWindowHide = this.OnWindowHide;
+		base.GetComponent<UIWindow>().onWindowHided = this.OnWindowHided;
 	}
 
 	public void Ini(GameUnit gameUnit)
@@ -113,7 +112,7 @@ public class MM_CharacterDetail : MonoBehaviour
 		this.im_lock.SetActive(gameUnit.is_locked != 0);
 		this.im_unlock.SetActive(gameUnit.is_locked == 0);
 		this.bt_Evolution.interactable = (gameUnit.evo_step == 0);
-		base.StartCoroutine(UpGameDataControl.ugdc.GetData(null, null, 0, new UpGameDataControl.OnGetData(this.UpGameData)));
+		base.StartCoroutine(UpGameDataControl.ugdc.GetData(null, null, 0, this.UpGameData));
 	}
 
 	private void OnDismissClick()
@@ -124,7 +123,7 @@ public class MM_CharacterDetail : MonoBehaviour
 			{
 				MsgBox msgBox = MsgBox.NewMsgBox(false);
 				msgBox.ShowOKCancel("遣散后将会消除数据无法找回，确定要遣散吗？");
-				msgBox.onMsgBoxClose = new MsgBox.OnMsgBoxClose(this.OnDismissMsgBoxClose);
+				msgBox.onMsgBoxClose = this.OnDismissMsgBoxClose;
 			}
 			else
 			{
@@ -141,46 +140,37 @@ public class MM_CharacterDetail : MonoBehaviour
 	{
 		if (msgBoxType == MsgBoxType.OK)
 		{
-			base.StartCoroutine(UpGameDataControl.ugdc.GetData("/game/unit/destroy", new UpGameDataControl.OnGetData(this.Dismiss), new WWWPost.ChangeParty(0, 0, 0, this.gameUnit.player_unit_id, 0, 0), null, false, null));
+			base.StartCoroutine(UpGameDataControl.ugdc.GetData("/game/unit/destroy", this.Dismiss, new WWWPost.ChangeParty(0, 0, 0, this.gameUnit.player_unit_id, 0, 0), null, false, null));
 		}
 	}
 
 	private void OnLockClick()
 	{
-		base.StartCoroutine(UpGameDataControl.ugdc.GetData("/game/unit/lock", new UpGameDataControl.OnGetData(this.LockCharacter), new WWWPost.ChangeParty(0, 0, 0, this.gameUnit.player_unit_id, 1, 0), null, false, null));
+		base.StartCoroutine(UpGameDataControl.ugdc.GetData("/game/unit/lock", this.LockCharacter, new WWWPost.ChangeParty(0, 0, 0, this.gameUnit.player_unit_id, 1, 0), null, false, null));
 	}
 
 	private void OnUnLockClick()
 	{
-		base.StartCoroutine(UpGameDataControl.ugdc.GetData("/game/unit/lock", new UpGameDataControl.OnGetData(this.LockCharacter), new WWWPost.ChangeParty(0, 0, 0, this.gameUnit.player_unit_id, 0, 0), null, false, null));
+		base.StartCoroutine(UpGameDataControl.ugdc.GetData("/game/unit/lock", this.LockCharacter, new WWWPost.ChangeParty(0, 0, 0, this.gameUnit.player_unit_id, 0, 0), null, false, null));
 	}
 
 	private void OnEvolutionClick()
 	{
-		base.StartCoroutine(UpGameDataControl.ugdc.GetData("/game/unit/upgrade/check", new UpGameDataControl.OnGetData(this.UpgradeCheck), new WWWPost.ChangeParty(0, 0, 0, this.gameUnit.player_unit_id, 0, 0), null, false, null));
+		base.StartCoroutine(UpGameDataControl.ugdc.GetData("/game/unit/upgrade/check", this.UpgradeCheck, new WWWPost.ChangeParty(0, 0, 0, this.gameUnit.player_unit_id, 0, 0), null, false, null));
 	}
 
 	private void OnGiftClick()
 	{
-		GameObject gameObject = MainMenu.ShowItem(1, 2);
-		gameObject.GetComponent<MM_Food>().onSelectItemEnd = new MM_Food.OnSelectItemEnd(this.OnSelectGiftEnd);
-		this.GO_ShowWindow = gameObject;
+		this.GO_ShowWindow = MainMenu.ShowItem(1, 2);
+		this.GO_ShowWindow.GetComponent<MM_Food>().onSelectItemEnd = this.OnSelectGiftEnd;
 	}
 
 	private void OnSelectGiftEnd(int itemID)
 	{
 		this.GiftID = itemID;
 		MsgBox msgBox = MsgBox.NewMsgBox(false);
-		msgBox.ShowOKCancel(string.Concat(new string[]
-		{
-			this.gameUnit.name,
-			"正睁大眼睛看着你\n确定要将 ",
-			Asset.objectText.GetItemName(this.GiftID),
-			" 送给",
-			this.gameUnit.name,
-			"吗？"
-		}));
-		msgBox.onMsgBoxClose = new MsgBox.OnMsgBoxClose(this.OnGiftMsgBoxClose);
+		msgBox.ShowOKCancel(this.gameUnit.name + "正睁大眼睛看着你\n确定要将 " + Asset.objectText.GetItemName(this.GiftID) + " 送给" + this.gameUnit.name + "吗？");
+		msgBox.onMsgBoxClose = this.OnGiftMsgBoxClose;
 	}
 
 	private void OnGiftMsgBoxClose(MsgBoxType msgBoxType)
@@ -188,7 +178,7 @@ public class MM_CharacterDetail : MonoBehaviour
 		if (msgBoxType == MsgBoxType.OK)
 		{
 			this.GO_ShowWindow.GetComponent<UIWindow>().HideWindow();
-			base.StartCoroutine(UpGameDataControl.ugdc.GetData("/game/unit/gift", new UpGameDataControl.OnGetData(this.Gift), new WWWPost.ChangeParty(0, 0, 0, this.gameUnit.player_unit_id, 0, this.GiftID), null, false, null));
+			base.StartCoroutine(UpGameDataControl.ugdc.GetData("/game/unit/gift", this.Gift, new WWWPost.ChangeParty(0, 0, 0, this.gameUnit.player_unit_id, 0, this.GiftID), null, false, null));
 		}
 	}
 
@@ -196,7 +186,7 @@ public class MM_CharacterDetail : MonoBehaviour
 	{
 		if (msgBoxType == MsgBoxType.OK)
 		{
-			base.StartCoroutine(UpGameDataControl.ugdc.GetData("/game/unit/upgrade", new UpGameDataControl.OnGetData(this.Upgrade), new WWWPost.ChangeParty(0, 0, 0, this.gameUnit.player_unit_id, 0, 0), null, false, null));
+			base.StartCoroutine(UpGameDataControl.ugdc.GetData("/game/unit/upgrade", this.Upgrade, new WWWPost.ChangeParty(0, 0, 0, this.gameUnit.player_unit_id, 0, 0), null, false, null));
 		}
 	}
 
@@ -208,13 +198,12 @@ public class MM_CharacterDetail : MonoBehaviour
 		{
 			MsgBox mb = MsgBox.NewMsgBox(false);
 			mb.ShowOKCancel(response.message);
-			mb.onMsgBoxClose = new MsgBox.OnMsgBoxClose(this.OnUpgrade);
+			mb.onMsgBoxClose = this.OnUpgrade;
 		}
 		else
 		{
 			MsgBox.CreateMsgBox(response.message);
 		}
-		yield break;
 	}
 
 	private IEnumerator Upgrade(WWWPost.Response response, MsgBox msgBox)
@@ -240,7 +229,6 @@ public class MM_CharacterDetail : MonoBehaviour
 		yield return new WaitForEndOfFrame();
 		msgBox.Hide();
 		StageControl.CreateStage(response.single_unit.unit_id.ToString("000") + "dengchang", null, null);
-		yield break;
 	}
 
 	private IEnumerator Dismiss(WWWPost.Response response, MsgBox msgBox)
@@ -260,7 +248,6 @@ public class MM_CharacterDetail : MonoBehaviour
 		{
 			MsgBox.CreateMsgBox(response.message);
 		}
-		yield break;
 	}
 
 	private IEnumerator Gift(WWWPost.Response response, MsgBox msgBox)
@@ -281,7 +268,6 @@ public class MM_CharacterDetail : MonoBehaviour
 		{
 			MsgBox.CreateMsgBox(response.message);
 		}
-		yield break;
 	}
 
 	private IEnumerator LockCharacter(WWWPost.Response response, MsgBox msgBox)
@@ -306,7 +292,6 @@ public class MM_CharacterDetail : MonoBehaviour
 		this.im_unlock.SetActive(this.gameUnit.is_locked == 0);
 		yield return new WaitForEndOfFrame();
 		msgBox.Hide();
-		yield break;
 	}
 
 	private IEnumerator UpGameData(WWWPost.Response response, MsgBox msgBox)
@@ -331,9 +316,8 @@ public class MM_CharacterDetail : MonoBehaviour
 			"Detail/" + this.gameUnit.unit_id.ToString("000") + ((this.gameUnit.evo_step == 0) ? "y" : string.Empty) + ".png"
 		}));
 		Texture2D T2D = (Texture2D)Asset.LoadGameObjectList[0];
-		this.im_Character.sprite = Sprite.Create(T2D, new Rect(0f, (float)T2D.height - (float)T2D.width / 345f * 370f, (float)T2D.width, (float)T2D.width / 345f * 370f), Vector2.zero);
+		this.im_Character.sprite = Sprite.Create(T2D, new Rect(0f, T2D.height - T2D.width / 345f * 370f, T2D.width, T2D.width / 345f * 370f), Vector2.zero);
 		msgBox.Hide();
-		yield break;
 	}
 
 	private void OnWindowHide()

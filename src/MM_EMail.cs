@@ -11,11 +11,11 @@ public class MM_EMail : MonoBehaviour
 
 	private void Start()
 	{
-		base.transform.GetComponent<UIWindow>().onWindowHided = new UIWindow.OnWindowHided(this.OnWindowHided);
+		base.transform.GetComponent<UIWindow>().onWindowHided = this.OnWindowHided;
 		base.StartCoroutine(UpGameDataControl.ugdc.GetData(new UpGameDataControl.OnUpData[]
 		{
-			new UpGameDataControl.OnUpData(UpGameDataControl.UGD_GameMail)
-		}, null, 0, new UpGameDataControl.OnGetData(this.UpGameData)));
+			UpGameDataControl.UGD_GameMail
+		}, null, 0, this.UpGameData));
 	}
 
 	public void DeleteMail()
@@ -36,11 +36,10 @@ public class MM_EMail : MonoBehaviour
 			email.Ini();
 			i++;
 		}
-		this.GO_EMailList.GetComponent<RectTransform>().sizeDelta = new Vector2(870f, (float)((this.MailCount >= 3) ? (125 * this.MailCount) : 375));
+		this.GO_EMailList.GetComponent<RectTransform>().sizeDelta = new Vector2(870f, (this.MailCount >= 3) ? (125 * this.MailCount) : 375);
 		this.GO_EMailList.GetComponent<RectTransform>().anchoredPosition = new Vector2(0f, 0f);
 		yield return new WaitForEndOfFrame();
 		msgBox.Hide();
-		yield break;
 	}
 
 	private void OnWindowHided()

@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.Events;
 using UnityEngine.UI;
 
 public class MM_Explore : MonoBehaviour
@@ -22,14 +21,14 @@ public class MM_Explore : MonoBehaviour
 
 	private void Start()
 	{
-		((UnityEvent)this.bt_Usual.onClick).AddListener(new UnityAction(this.OnUsualClick));
-		((UnityEvent)this.bt_TimeLimit1.onClick).AddListener(new UnityAction(this.OnTimeLimitClick));
-		((UnityEvent)this.bt_TimeLimit2.onClick).AddListener(new UnityAction(this.OnTimeLimitClick));
-		((UnityEvent)this.bt_TimeLimit3.onClick).AddListener(new UnityAction(this.OnTimeLimitClick));
-		((UnityEvent)this.bt_TimeLimit4.onClick).AddListener(new UnityAction(this.OnTimeLimitClick));
-		base.transform.GetComponent<UIWindow>().onWindowHide = new UIWindow.OnWindowHide(this.OnWindowHide);
-		base.transform.GetComponent<UIWindow>().onWindowHided = new UIWindow.OnWindowHided(this.OnWindowHided);
-		base.transform.GetComponent<UIWindow>().onWindowShowed = new UIWindow.OnWindowShowed(this.OnWindowShowed);
+		this.bt_Usual.onClick.AddListener(this.OnUsualClick);
+		this.bt_TimeLimit1.onClick.AddListener(this.OnTimeLimitClick);
+		this.bt_TimeLimit2.onClick.AddListener(this.OnTimeLimitClick);
+		this.bt_TimeLimit3.onClick.AddListener(this.OnTimeLimitClick);
+		this.bt_TimeLimit4.onClick.AddListener(this.OnTimeLimitClick);
+		base.transform.GetComponent<UIWindow>().onWindowHide = this.OnWindowHide;
+		base.transform.GetComponent<UIWindow>().onWindowHided = this.OnWindowHided;
+		base.transform.GetComponent<UIWindow>().onWindowShowed = this.OnWindowShowed;
 	}
 
 	private void OnUsualClick()

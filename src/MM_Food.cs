@@ -35,7 +35,7 @@ public class MM_Food : MonoBehaviour {
 			break;
 		}
 
-		StartCoroutine (UpGameDataControl.ugdc.GetData((UpGameDataControl.OnUpData[])null, UpGameDataControl.UGD_GameItem, ItemType, UpGameData));
+		StartCoroutine (UpGameDataControl.ugdc.GetData(null, UpGameDataControl.UGD_GameItem, ItemType, UpGameData));
 	}
 
 	public void OnSelectEnd(int itemID) {

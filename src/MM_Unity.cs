@@ -41,7 +41,7 @@ public class MM_Unity : MonoBehaviour
 
 	public void Refresh()
 	{
-		StartCoroutine (UpGameDataControl.ugdc.GetData (new UpGameDataControl.OnUpData[]{ new UpGameDataControl.OnUpData (UpGameDataControl.UGD_GameParty) }, null, 0, UpGameData));
+		StartCoroutine (UpGameDataControl.ugdc.GetData (new UpGameDataControl.OnUpData[]{ UpGameDataControl.UGD_GameParty }, null, 0, UpGameData));
 	}
 
 	void Start()
@@ -69,7 +69,7 @@ public class MM_Unity : MonoBehaviour
 			EventTriggerListener.Get(GO_UnityList.transform.GetChild(i).GetComponent<ObjectData>().bt_Button [2].gameObject).onClick = OnCharacterLeaveClick;
 		}
 
-		StartCoroutine (UpGameDataControl.ugdc.GetData (new UpGameDataControl.OnUpData[]{ new UpGameDataControl.OnUpData (UpGameDataControl.UGD_GameParty) }, null, 0, UpGameData));
+		StartCoroutine (UpGameDataControl.ugdc.GetData (new UpGameDataControl.OnUpData[]{ UpGameDataControl.UGD_GameParty }, null, 0, UpGameData));
 	}
 
 	void OnCharacterButtonClick(GameObject GO)

@@ -43,7 +43,7 @@ public class MM_UnitySelectCharacter : MonoBehaviour
 			EventTriggerListener.Get (bt_SortType[i].gameObject).onClick = OnSortTypeClick;
 		}
 
-		StartCoroutine (UpGameDataControl.ugdc.GetData (new UpGameDataControl.OnUpData[]{new UpGameDataControl.OnUpData(UpGameDataControl.UGD_GameUnit)}, null, 0, UpGameData));
+		StartCoroutine (UpGameDataControl.ugdc.GetData (new UpGameDataControl.OnUpData[]{UpGameDataControl.UGD_GameUnit}, null, 0, UpGameData));
 
 		bt_Sort.transform.GetChild (0).GetComponent<Text> ().text = ((Asset.SortTypeText)sortType).ToString ();
 	}
@@ -56,7 +56,7 @@ public class MM_UnitySelectCharacter : MonoBehaviour
 		}
 		else
 		{
-			StartCoroutine (UpGameDataControl.ugdc.GetData (new UpGameDataControl.OnUpData[]{new UpGameDataControl.OnUpData(UpGameDataControl.UGD_GameUnit)}, null, 0, UpGameData));
+			StartCoroutine (UpGameDataControl.ugdc.GetData (new UpGameDataControl.OnUpData[]{UpGameDataControl.UGD_GameUnit}, null, 0, UpGameData));
 		}
 	}
 

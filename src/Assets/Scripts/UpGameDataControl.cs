@@ -339,7 +339,7 @@ public class UpGameDataControl : MonoBehaviour {
 		if (onUpData != null || onUpItemData != null) {
 			msgBox.ShowOnlyText ("请求数据中，请稍后...");
 		}
-		msgBox.onMsgBoxClose = new MsgBox.OnMsgBoxClose (MainMenu.OnIniMainMenu);
+		msgBox.onMsgBoxClose = MainMenu.OnIniMainMenu;
 		yield return new WaitForEndOfFrame ();
 		if (onUpData != null) {
 			for (int i = 0; i < onUpData.Length; i++) {
@@ -391,7 +391,7 @@ public class UpGameDataControl : MonoBehaviour {
 			msgBox.ShowOnlyText ("请求数据中，请稍后...");
 		}
 		if (onMsgBoxClose == null) {
-			msgBox.onMsgBoxClose = new MsgBox.OnMsgBoxClose (MainMenu.OnIniMainMenu);
+			msgBox.onMsgBoxClose = MainMenu.OnIniMainMenu;
 		} else {
 			msgBox.onMsgBoxClose = onMsgBoxClose;
 		}
@@ -485,11 +485,11 @@ public class UpGameDataControl : MonoBehaviour {
 				IsLogin = true;
 			} else {
 				msgBox.ShowOKCancel ("重新连接失败\n\n此账号可能从其他设备登陆\n按确定按钮手动登陆或退出游戏");
-				msgBox.onMsgBoxClose = new MsgBox.OnMsgBoxClose (OnReConnectionError);
+				msgBox.onMsgBoxClose = OnReConnectionError;
 			}
 		} catch {
 			msgBox.ShowOKCancel ("重新连接失败\n\n此账号可能从其他设备登陆\n按确定按钮手动登陆或退出游戏");
-			msgBox.onMsgBoxClose = new MsgBox.OnMsgBoxClose (OnReConnectionError);
+			msgBox.onMsgBoxClose = OnReConnectionError;
 		}
 		if (IsLogin) {
 			WWW wwwLoginGameServer = new WWW ("http://lbs1.game.example/server/login", AES.Encrypt (JsonUtility.ToJson (new WWWPost.LoginToGameServer ("0", WWWPost.client_id, WWWPost.access_token)), WWWPost.AESkeybytes, WWWPost.AESiv), WWWPost.header);
@@ -503,11 +503,11 @@ public class UpGameDataControl : MonoBehaviour {
 					MainMenu.alertTime = 0;
 				} else {
 					msgBox.ShowOKCancel ("重新连接失败\n\n此账号可能从其他设备登陆\n按确定按钮手动登陆或退出游戏");
-					msgBox.onMsgBoxClose = new MsgBox.OnMsgBoxClose (OnReConnectionError);
+					msgBox.onMsgBoxClose = OnReConnectionError;
 				}
 			} catch {
 				msgBox.ShowOKCancel ("重新连接失败\n\n此账号可能从其他设备登陆\n按确定按钮手动登陆或退出游戏");
-				msgBox.onMsgBoxClose = new MsgBox.OnMsgBoxClose (OnReConnectionError);
+				msgBox.onMsgBoxClose = OnReConnectionError;
 			}
 		}
 	}

@@ -99,7 +99,7 @@ public class Loading : MonoBehaviour
         yield return new WaitForEndOfFrame();
         //读取游戏数据
         StartCoroutine(UpGameDataControl.ugdc.GetIniData("/resource", GetAssetList,
-        new WWWPost.GetData(), OnErrorMsgBoxClose, (msgBox == null ? null : msgBox)));
+        new WWWPost.GetData(), OnErrorMsgBoxClose, msgBox));
     }
 
     /// <summary>
@@ -157,13 +157,13 @@ public class Loading : MonoBehaviour
             else
             {
                 msgBox.Show("当前游戏版本与最新版本相差过多，请更新客户端\n\n当前版本：" + Application.version + "\n最新版本：" + LVersion);
-                msgBox.onMsgBoxClose = new MsgBox.OnMsgBoxClose(OnUpdateGameMsgBoxClose);
+                msgBox.onMsgBoxClose = OnUpdateGameMsgBoxClose;
             }
         }
         else
         {
             msgBox.Show("获取最新游戏版本失败，请检查网络");
-            msgBox.onMsgBoxClose = new MsgBox.OnMsgBoxClose(OnErrorMsgBoxClose);
+            msgBox.onMsgBoxClose = OnErrorMsgBoxClose;
         }
     }
 
@@ -191,7 +191,7 @@ public class Loading : MonoBehaviour
                 {
                     MsgBox msgBox = MsgBox.NewMsgBox(false);
                     msgBox.Show("资源多次下载失败，请检查当前网络");
-                    msgBox.onMsgBoxClose = new MsgBox.OnMsgBoxClose(OnErrorMsgBoxClose);
+                    msgBox.onMsgBoxClose = OnErrorMsgBoxClose;
                     Asset.GameError = true;
                     break;
                 }

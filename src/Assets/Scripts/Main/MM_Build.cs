@@ -205,7 +205,7 @@ public class MM_Build : MonoBehaviour
 			StartCoroutine (UpGameDataControl.ugdc.GetData (
 				"/game/building/info", 
 				GetUseAsset, 
-				(object)new WWWPost.BuildingInfo (BuildingID, ExtendLevel, UnityID)));
+				new WWWPost.BuildingInfo (BuildingID, ExtendLevel, UnityID)));
 		}
 	}
 
@@ -235,7 +235,7 @@ public class MM_Build : MonoBehaviour
 			StartCoroutine (UpGameDataControl.ugdc.GetData (
 				"/game/building/build", 
 				BuildingBuild, 
-				(object)new WWWPost.BuildingBuild (gameItem.item_id - 500, UnityID, Floor, BuildPos)));
+				new WWWPost.BuildingBuild (gameItem.item_id - 500, UnityID, Floor, BuildPos)));
 		}
 	}
 
@@ -623,7 +623,7 @@ public class MM_Build : MonoBehaviour
 					GameObject GO = Instantiate (Asset.LoadGameObjectList [i]) as GameObject;
 					GO.transform.SetParent (GO_Spine.transform, false);
 					GO.GetComponent<AI_WBuild> ().gameUnit = guList [i];
-					GameObject GOTip = Instantiate (Prefab_Tip) as GameObject;
+					GameObject GOTip = Instantiate (Prefab_Tip);
 					GOTip.transform.SetParent (GO.transform, false);
 					GOTip.GetComponent<RectTransform> ().anchoredPosition = new Vector2 (46.37f, 74.41f);
 					GOTip.GetComponent<Button> ().onClick.AddListener (GO.GetComponent<AI_WBuild> ().OnTipClick);
@@ -700,7 +700,7 @@ public class MM_Build : MonoBehaviour
 
 						switch (gameBuilding [j].building_id) {
 						case 1:
-							GameObject GO_BLWCornucopia = Instantiate (Prefab_BuildListWindowCornucopia) as GameObject;
+							GameObject GO_BLWCornucopia = Instantiate (Prefab_BuildListWindowCornucopia);
 							GO_BLWCornucopia.transform.SetParent (GO_Build.transform.GetChild (i), false);
 							GO_BLWCornucopia.GetComponent<CanvasGroup> ().blocksRaycasts = false;
 							GO_BLWCornucopia.GetComponent<CanvasGroup> ().alpha = 0f;
@@ -709,7 +709,7 @@ public class MM_Build : MonoBehaviour
 							GO_Build.transform.GetChild (i).GetComponent<BuildListButton> ().Child = GO_BLWCornucopia;
 							break;
 						case 2:
-							GameObject GO_BLWvortex = Instantiate (Prefab_BuildListWindowVortex) as GameObject;
+							GameObject GO_BLWvortex = Instantiate (Prefab_BuildListWindowVortex);
 							GO_BLWvortex.transform.SetParent (GO_Build.transform.GetChild (i), false);
 							GO_BLWvortex.GetComponent<CanvasGroup> ().blocksRaycasts = false;
 							GO_BLWvortex.GetComponent<CanvasGroup> ().alpha = 0f;
@@ -756,7 +756,7 @@ public class MM_Build : MonoBehaviour
 									(Number == MaxNumber ? "-:-" : Asset.SecondToTimeHour (gameBuilding [j].last_collected_time + gameBuilding [j].ext.time * (Number + 1) - Asset.ServerTime));
 							}
 						
-							GameObject GO_BLWnorm = Instantiate (Prefab_BuildListWindowNorm) as GameObject;
+							GameObject GO_BLWnorm = Instantiate (Prefab_BuildListWindowNorm);
 							GO_BLWnorm.transform.SetParent (GO_Build.transform.GetChild (i), false);
 							yield return StartCoroutine (Asset.BufferLoadAssetList (iconObjectList, new string[]{ loadIconName }));
 							Texture2D icon_T2D_Norm = (Texture2D)iconObjectList [iconObjectList.Count - 1];
@@ -768,7 +768,7 @@ public class MM_Build : MonoBehaviour
 							GO_Build.transform.GetChild (i).GetComponent<BuildListButton> ().Child = GO_BLWnorm;
 							break;
 						case 9:
-							GameObject GO_BLWSmelter = Instantiate (Prefab_BuildListWindowSmelter) as GameObject;
+							GameObject GO_BLWSmelter = Instantiate (Prefab_BuildListWindowSmelter);
 							GO_BLWSmelter.transform.SetParent (GO_Build.transform.GetChild (i), false);
 							GO_BLWSmelter.GetComponent<MM_MBLW_Smelter> ().Ini (gameBuilding [j]);
 							GO_BLWSmelter.GetComponent<CanvasGroup> ().blocksRaycasts = false;
@@ -777,7 +777,7 @@ public class MM_Build : MonoBehaviour
 							GO_Build.transform.GetChild (i).GetComponent<BuildListButton> ().Child = GO_BLWSmelter;
 							break;
 						case 10:
-							GameObject GO_BLWDrillGround = Instantiate (Prefab_BuildListWindowDrillGround) as GameObject;
+							GameObject GO_BLWDrillGround = Instantiate (Prefab_BuildListWindowDrillGround);
 							GO_BLWDrillGround.transform.SetParent (GO_Build.transform.GetChild (i), false);
 							Asset.BufferLoadAssetEnd ();
 							List<Sprite> spList = new List<Sprite> ();

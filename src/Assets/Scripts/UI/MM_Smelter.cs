@@ -16,7 +16,7 @@ public class MM_Smelter : MonoBehaviour
 
         bt_OK.onClick.AddListener(OnOKClick);
 
-        StartCoroutine(UpGameDataControl.ugdc.GetData((UpGameDataControl.OnUpData[])null, UpGameDataControl.UGD_GameItem, 1, UpGameData));
+        StartCoroutine(UpGameDataControl.ugdc.GetData(null, UpGameDataControl.UGD_GameItem, 1, UpGameData));
 
     }
 

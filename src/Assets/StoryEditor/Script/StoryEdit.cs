@@ -61,7 +61,7 @@ public class StoryEdit : MonoBehaviour
             Err = 3;
 
             // 对预览舞台进行事件绑定
-            GameObject.Find("StoryStage").GetComponent<StoryStage>().onEnd = new StoryStage.OnEnd(On预览Click);
+            GameObject.Find("StoryStage").GetComponent<StoryStage>().onEnd = On预览Click;
 
             Err = 4;
 
@@ -315,7 +315,7 @@ public class StoryEdit : MonoBehaviour
             case "setcondition":
                 if (Cmd.Length == 3)
                 {
-                    StoryStage.StoryCondition.SetCondition(Cmd[1], Cmd[2] == "true" ? true : false);
+                    StoryStage.StoryCondition.SetCondition(Cmd[1], Cmd[2] == "true");
                     Log("已设置条件：“" + Cmd[1] + "”设置为：" + StoryStage.StoryCondition[Cmd[1]].ToString() + "。此处条件仅于编辑器内使用，最终设置由主程序参数决定！");
                 }
                 else
@@ -821,7 +821,7 @@ public class StoryEdit : MonoBehaviour
 
                 出场角色列表.Add(CN[false, CharacterName]);
                 GameObject GO_Live2D = StoryControl.CreateCharacter(CN[true, CharacterName], CharacterPosition, CharacterSelect.GetComponent<Character>());
-                GO_Live2D.GetComponent<DragPanel>().onMoveEnd = new DragPanel.OnMoveEnd(OnLive2DMoveEnd);
+                GO_Live2D.GetComponent<DragPanel>().onMoveEnd = OnLive2DMoveEnd;
                 GO_出场角色列表.Add(GO_Live2D);
             }
             else

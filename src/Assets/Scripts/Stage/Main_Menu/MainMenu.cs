@@ -360,7 +360,7 @@ public class MainMenu : MonoBehaviour
 
     public static GameObject ShowBuild()
     {
-        GameObject TempWindow = Instantiate(MainMenu.GO_MainMenu.GetComponent<MainMenu>().MMW_Build) as GameObject;
+        GameObject TempWindow = Instantiate(MainMenu.GO_MainMenu.GetComponent<MainMenu>().MMW_Build);
         TempWindow.transform.SetParent(GameObject.Find("MainMenuWindow").transform, false);
         TempWindow.SetActive(true);
         TempWindow.GetComponent<UIWindow>().ShowWindow();
@@ -369,7 +369,7 @@ public class MainMenu : MonoBehaviour
 
     public static GameObject ShowBuildBlueprint(int IsHaveLabel)
     {
-        GameObject TempWindow = Instantiate(MainMenu.GO_MainMenu.GetComponent<MainMenu>().MMW_BuildBlueprint) as GameObject;
+        GameObject TempWindow = Instantiate(MainMenu.GO_MainMenu.GetComponent<MainMenu>().MMW_BuildBlueprint);
         TempWindow.transform.SetParent(GameObject.Find("MainMenuWindow").transform, false);
         TempWindow.SetActive(true);
         TempWindow.GetComponent<UIWindow>().ShowWindow("IsHaveLabel", IsHaveLabel);
@@ -378,7 +378,7 @@ public class MainMenu : MonoBehaviour
 
     public static GameObject ShowSmelter()
     {
-        GameObject TempWindow = Instantiate(MainMenu.GO_MainMenu.GetComponent<MainMenu>().MMW_Smelter) as GameObject;
+        GameObject TempWindow = Instantiate(MainMenu.GO_MainMenu.GetComponent<MainMenu>().MMW_Smelter);
         TempWindow.transform.SetParent(GameObject.Find("MainMenuWindow").transform, false);
         TempWindow.SetActive(true);
         TempWindow.GetComponent<UIWindow>().ShowWindow();
@@ -387,7 +387,7 @@ public class MainMenu : MonoBehaviour
 
     public static GameObject ShowSignIn()
     {
-        GameObject TempWindow = Instantiate(MainMenu.GO_MainMenu.GetComponent<MainMenu>().MMW_SignIn) as GameObject;
+        GameObject TempWindow = Instantiate(MainMenu.GO_MainMenu.GetComponent<MainMenu>().MMW_SignIn);
         TempWindow.transform.SetParent(GameObject.Find("MainMenuWindow").transform, false);
         TempWindow.SetActive(true);
         TempWindow.GetComponent<UIWindow>().ShowWindow();
@@ -396,7 +396,7 @@ public class MainMenu : MonoBehaviour
 
     public static GameObject ShowBuyBlueprint(int IsHaveLabel)
     {
-        GameObject TempWindow = Instantiate(MainMenu.GO_MainMenu.GetComponent<MainMenu>().MMW_BuyBlueprint) as GameObject;
+        GameObject TempWindow = Instantiate(MainMenu.GO_MainMenu.GetComponent<MainMenu>().MMW_BuyBlueprint);
         TempWindow.transform.SetParent(GameObject.Find("MainMenuWindow").transform, false);
         TempWindow.SetActive(true);
         TempWindow.GetComponent<UIWindow>().ShowWindow("IsHaveLabel", IsHaveLabel);
@@ -405,7 +405,7 @@ public class MainMenu : MonoBehaviour
 
     public static GameObject ShowNeedMsgBox(string value1, string value2, int N_1, int N_2)
     {
-        GameObject TempWindow = Instantiate(MainMenu.GO_MainMenu.GetComponent<MainMenu>().MMW_NeedMsgBox) as GameObject;
+        GameObject TempWindow = Instantiate(MainMenu.GO_MainMenu.GetComponent<MainMenu>().MMW_NeedMsgBox);
         TempWindow.transform.SetParent(GameObject.Find("MainMenuWindow").transform, false);
         TempWindow.SetActive(true);
         TempWindow.GetComponent<UIWindow>().ShowWindow();
@@ -414,7 +414,7 @@ public class MainMenu : MonoBehaviour
     }
     public static GameObject ShowUnity(int IsHaveLabel)
     {
-        GameObject TempWindow = Instantiate(MainMenu.GO_MainMenu.GetComponent<MainMenu>().MMW_Unity) as GameObject;
+        GameObject TempWindow = Instantiate(MainMenu.GO_MainMenu.GetComponent<MainMenu>().MMW_Unity);
         TempWindow.transform.SetParent(GameObject.Find("MainMenuWindow").transform, false);
         TempWindow.SetActive(true);
         TempWindow.GetComponent<UIWindow>().ShowWindow("IsHaveLabel", IsHaveLabel);
@@ -422,7 +422,7 @@ public class MainMenu : MonoBehaviour
     }
     public static GameObject ShowUnitySelectCharacter(int IsHaveLabel, string WindowType)
     {
-        GameObject TempWindow = Instantiate(MainMenu.GO_MainMenu.GetComponent<MainMenu>().MMW_UnitySelectCharacter) as GameObject;
+        GameObject TempWindow = Instantiate(MainMenu.GO_MainMenu.GetComponent<MainMenu>().MMW_UnitySelectCharacter);
         TempWindow.transform.SetParent(GameObject.Find("MainMenuWindow").transform, false);
         TempWindow.SetActive(true);
         Debug.Log("IsHaveLabel: " + IsHaveLabel.ToString());
@@ -432,7 +432,7 @@ public class MainMenu : MonoBehaviour
     }
     public static GameObject ShowCharacterDetail()
     {
-        GameObject TempWindow = Instantiate(MainMenu.GO_MainMenu.GetComponent<MainMenu>().MMW_CharacterDetail) as GameObject;
+        GameObject TempWindow = Instantiate(MainMenu.GO_MainMenu.GetComponent<MainMenu>().MMW_CharacterDetail);
         TempWindow.transform.SetParent(GameObject.Find("MainMenuWindow").transform, false);
         TempWindow.SetActive(true);
         TempWindow.GetComponent<UIWindow>().ShowWindow();
@@ -440,7 +440,7 @@ public class MainMenu : MonoBehaviour
     }
     public static GameObject ShowUnityCharacterDetail()
     {
-        GameObject TempWindow = Instantiate(MainMenu.GO_MainMenu.GetComponent<MainMenu>().MMW_UnityCharacterDetail) as GameObject;
+        GameObject TempWindow = Instantiate(MainMenu.GO_MainMenu.GetComponent<MainMenu>().MMW_UnityCharacterDetail);
         TempWindow.transform.SetParent(GameObject.Find("MainMenuWindow").transform, false);
         TempWindow.SetActive(true);
         TempWindow.GetComponent<UIWindow>().ShowWindow();
@@ -448,7 +448,7 @@ public class MainMenu : MonoBehaviour
     }
     public static GameObject ShowFriend()
     {
-        GameObject TempWindow = Instantiate(MainMenu.GO_MainMenu.GetComponent<MainMenu>().MMW_Friend) as GameObject;
+        GameObject TempWindow = Instantiate(MainMenu.GO_MainMenu.GetComponent<MainMenu>().MMW_Friend);
         TempWindow.transform.SetParent(GameObject.Find("MainMenuWindow").transform, false);
         TempWindow.SetActive(true);
         TempWindow.GetComponent<UIWindow>().ShowWindow();
@@ -457,7 +457,7 @@ public class MainMenu : MonoBehaviour
 
     public static GameObject ShowFriendList(int IsHaveLabel)
     {
-        GameObject TempWindow = Instantiate(MainMenu.GO_MainMenu.GetComponent<MainMenu>().MMW_FriendList) as GameObject;
+        GameObject TempWindow = Instantiate(MainMenu.GO_MainMenu.GetComponent<MainMenu>().MMW_FriendList);
         TempWindow.transform.SetParent(GameObject.Find("MainMenuWindow").transform, false);
         TempWindow.SetActive(true);
         TempWindow.GetComponent<UIWindow>().ShowWindow("IsHaveLabel", IsHaveLabel);
@@ -467,7 +467,7 @@ public class MainMenu : MonoBehaviour
 
     public static GameObject ShowExplore()
     {
-        GameObject TempWindow = Instantiate(MainMenu.GO_MainMenu.GetComponent<MainMenu>().MMW_Explore) as GameObject;
+        GameObject TempWindow = Instantiate(MainMenu.GO_MainMenu.GetComponent<MainMenu>().MMW_Explore);
         TempWindow.transform.SetParent(GameObject.Find("MainMenuWindow").transform, false);
         TempWindow.SetActive(true);
         TempWindow.GetComponent<UIWindow>().ShowWindow();
@@ -475,7 +475,7 @@ public class MainMenu : MonoBehaviour
     }
     public static GameObject ShowUsual()
     {
-        GameObject TempWindow = Instantiate(MainMenu.GO_MainMenu.GetComponent<MainMenu>().MMW_Usual) as GameObject;
+        GameObject TempWindow = Instantiate(MainMenu.GO_MainMenu.GetComponent<MainMenu>().MMW_Usual);
         TempWindow.transform.SetParent(GameObject.Find("MainMenuWindow").transform, false);
         TempWindow.SetActive(true);
         TempWindow.GetComponent<UIWindow>().ShowWindow();
@@ -484,7 +484,7 @@ public class MainMenu : MonoBehaviour
 
     public static GameObject ShowModeMsgBox()
     {
-        GameObject TempWindow = Instantiate(MainMenu.GO_MainMenu.GetComponent<MainMenu>().MMW_ModeMsgBox) as GameObject;
+        GameObject TempWindow = Instantiate(MainMenu.GO_MainMenu.GetComponent<MainMenu>().MMW_ModeMsgBox);
         TempWindow.transform.SetParent(GameObject.Find("MainMenuWindow").transform, false);
         TempWindow.SetActive(true);
         TempWindow.GetComponent<UIWindow>().ShowWindow();
@@ -493,7 +493,7 @@ public class MainMenu : MonoBehaviour
 
     public static GameObject ShowUsualScene()
     {
-        GameObject TempWindow = Instantiate(MainMenu.GO_MainMenu.GetComponent<MainMenu>().MMW_UsualScene) as GameObject;
+        GameObject TempWindow = Instantiate(MainMenu.GO_MainMenu.GetComponent<MainMenu>().MMW_UsualScene);
         TempWindow.transform.SetParent(GameObject.Find("MainMenuWindow").transform, false);
         TempWindow.SetActive(true);
         TempWindow.GetComponent<UIWindow>().ShowWindow();
@@ -501,7 +501,7 @@ public class MainMenu : MonoBehaviour
     }
     public static GameObject ShowWarCommunique()
     {
-        GameObject TempWindow = Instantiate(MainMenu.GO_MainMenu.GetComponent<MainMenu>().MMW_WarCommunique) as GameObject;
+        GameObject TempWindow = Instantiate(MainMenu.GO_MainMenu.GetComponent<MainMenu>().MMW_WarCommunique);
         TempWindow.transform.SetParent(GameObject.Find("MainMenuWindow").transform, false);
         TempWindow.SetActive(true);
         TempWindow.GetComponent<UIWindow>().ShowWindow();
@@ -510,7 +510,7 @@ public class MainMenu : MonoBehaviour
 
     public static GameObject ShowWareHouse(bool IsForBuy)
     {
-        GameObject TempWindow = Instantiate(MainMenu.GO_MainMenu.GetComponent<MainMenu>().MMW_WareHouse) as GameObject;
+        GameObject TempWindow = Instantiate(MainMenu.GO_MainMenu.GetComponent<MainMenu>().MMW_WareHouse);
         TempWindow.transform.SetParent(GameObject.Find("MainMenuWindow").transform, false);
         TempWindow.SetActive(true);
         TempWindow.GetComponent<MM_WareHouse>().IsForBuy = IsForBuy;
@@ -520,7 +520,7 @@ public class MainMenu : MonoBehaviour
 
     public static GameObject ShowItem(int IsHaveLabel, int ItemType)
     {
-        GameObject TempWindow = Instantiate(MainMenu.GO_MainMenu.GetComponent<MainMenu>().MMW_Food) as GameObject;
+        GameObject TempWindow = Instantiate(MainMenu.GO_MainMenu.GetComponent<MainMenu>().MMW_Food);
         TempWindow.transform.SetParent(GameObject.Find("MainMenuWindow").transform, false);
         TempWindow.GetComponent<MM_Food>().ItemType = ItemType;
         TempWindow.SetActive(true);
@@ -530,7 +530,7 @@ public class MainMenu : MonoBehaviour
     }
     public static GameObject ShowBuyFood(int IsHaveLabel)
     {
-        GameObject TempWindow = Instantiate(MainMenu.GO_MainMenu.GetComponent<MainMenu>().MMW_BuyFood) as GameObject;
+        GameObject TempWindow = Instantiate(MainMenu.GO_MainMenu.GetComponent<MainMenu>().MMW_BuyFood);
         TempWindow.transform.SetParent(GameObject.Find("MainMenuWindow").transform, false);
         TempWindow.SetActive(true);
         TempWindow.GetComponent<UIWindow>().ShowWindow("IsHaveLabel", IsHaveLabel);
@@ -538,7 +538,7 @@ public class MainMenu : MonoBehaviour
     }
     public static GameObject ShowBuyFoodNumber(int UnitPrice, int Number)
     {
-        GameObject TempWindow = Instantiate(MainMenu.GO_MainMenu.GetComponent<MainMenu>().MMW_BuyFoodNumber) as GameObject;
+        GameObject TempWindow = Instantiate(MainMenu.GO_MainMenu.GetComponent<MainMenu>().MMW_BuyFoodNumber);
         TempWindow.transform.SetParent(GameObject.Find("MainMenuWindow").transform, false);
         TempWindow.SetActive(true);
         TempWindow.GetComponent<MM_BuyFoodNumber>().UnitPrice = UnitPrice;
@@ -549,7 +549,7 @@ public class MainMenu : MonoBehaviour
 
     public static GameObject ShowCharacter()
     {
-        GameObject TempWindow = Instantiate(MainMenu.GO_MainMenu.GetComponent<MainMenu>().MMW_Character) as GameObject;
+        GameObject TempWindow = Instantiate(MainMenu.GO_MainMenu.GetComponent<MainMenu>().MMW_Character);
         TempWindow.transform.SetParent(GameObject.Find("MainMenuWindow").transform, false);
         TempWindow.SetActive(true);
         TempWindow.GetComponent<UIWindow>().ShowWindow();
@@ -558,7 +558,7 @@ public class MainMenu : MonoBehaviour
 
     public static GameObject ShowEMail()
     {
-        GameObject TempWindow = Instantiate(MainMenu.GO_MainMenu.GetComponent<MainMenu>().MMW_EMail) as GameObject;
+        GameObject TempWindow = Instantiate(MainMenu.GO_MainMenu.GetComponent<MainMenu>().MMW_EMail);
         TempWindow.transform.SetParent(GameObject.Find("MainMenuWindow").transform, false);
         TempWindow.SetActive(true);
         TempWindow.GetComponent<UIWindow>().ShowWindow();
@@ -566,7 +566,7 @@ public class MainMenu : MonoBehaviour
     }
     public static GameObject ShowTask()
     {
-        GameObject TempWindow = Instantiate(MainMenu.GO_MainMenu.GetComponent<MainMenu>().MMW_Task) as GameObject;
+        GameObject TempWindow = Instantiate(MainMenu.GO_MainMenu.GetComponent<MainMenu>().MMW_Task);
         TempWindow.transform.SetParent(GameObject.Find("MainMenuWindow").transform, false);
         TempWindow.SetActive(true);
         TempWindow.GetComponent<UIWindow>().ShowWindow();
@@ -574,7 +574,7 @@ public class MainMenu : MonoBehaviour
     }
     public static GameObject ShowBulletin()
     {
-        GameObject TempWindow = Instantiate(MainMenu.GO_MainMenu.GetComponent<MainMenu>().MMW_Bulletin) as GameObject;
+        GameObject TempWindow = Instantiate(MainMenu.GO_MainMenu.GetComponent<MainMenu>().MMW_Bulletin);
         TempWindow.transform.SetParent(GameObject.Find("MainMenuWindow").transform, false);
         TempWindow.SetActive(true);
         TempWindow.GetComponent<UIWindow>().ShowWindow();
@@ -582,7 +582,7 @@ public class MainMenu : MonoBehaviour
     }
     public static GameObject ShowStoryEvent()
     {
-        GameObject TempWindow = Instantiate(MainMenu.GO_MainMenu.GetComponent<MainMenu>().MMW_StoryEvent) as GameObject;
+        GameObject TempWindow = Instantiate(MainMenu.GO_MainMenu.GetComponent<MainMenu>().MMW_StoryEvent);
         TempWindow.transform.SetParent(GameObject.Find("MainMenuWindow").transform, false);
         TempWindow.SetActive(true);
         TempWindow.GetComponent<UIWindow>().ShowWindow();
@@ -590,7 +590,7 @@ public class MainMenu : MonoBehaviour
     }
     public static GameObject ShowShop()
     {
-        GameObject TempWindow = Instantiate(MainMenu.GO_MainMenu.GetComponent<MainMenu>().MMW_Shop) as GameObject;
+        GameObject TempWindow = Instantiate(MainMenu.GO_MainMenu.GetComponent<MainMenu>().MMW_Shop);
         TempWindow.transform.SetParent(GameObject.Find("MainMenuWindow").transform, false);
         TempWindow.SetActive(true);
         TempWindow.GetComponent<UIWindow>().ShowWindow();
@@ -598,7 +598,7 @@ public class MainMenu : MonoBehaviour
     }
     public static GameObject ShowOther()
     {
-        GameObject TempWindow = Instantiate(MainMenu.GO_MainMenu.GetComponent<MainMenu>().MMW_Other) as GameObject;
+        GameObject TempWindow = Instantiate(MainMenu.GO_MainMenu.GetComponent<MainMenu>().MMW_Other);
         TempWindow.transform.SetParent(GameObject.Find("MainMenuWindow").transform, false);
         TempWindow.SetActive(true);
         TempWindow.GetComponent<UIWindow>().ShowWindow();
