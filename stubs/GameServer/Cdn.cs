@@ -1,4 +1,4 @@
-// Stand-in for the asset CDN: res.game.example/beta/<Name>.assetbundle is a zip of the content folder <Name>/ (DESIGN section 5).
+// Stand-in for the asset CDN: res.game.example/beta/<Name>.assetbundle is a zip of the content folder <Name>/.
 using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;

@@ -3,7 +3,7 @@ using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Job 9: the character list and its sorts, the detail, lock, dismiss, evolve, gift and the mascot, played through the console.</summary>
+/// <summary>The character list and its sorts, the detail, lock, dismiss, evolve, gift and the mascot, played through the console.</summary>
 public class CharacterTests
 {
 	const string Detail = "MM_CharacterDetail(Clone)/";

@@ -1,6 +1,6 @@
 using Xunit;
 
-// Job 11: explore, played as the regular provisioned player.
+// Explore, played as the regular provisioned player.
 public class ExploreTests
 {
     static TestGame Open(System.Action<PlayerState> setup = null)

@@ -1,6 +1,6 @@
 using Xunit;
 
-// Job 10: warehouse, mail, notices and story events, played as the regular provisioned player.
+// Warehouse, mail, notices and story events, played as the regular provisioned player.
 public class InboxTests
 {
     static TestGame Open()

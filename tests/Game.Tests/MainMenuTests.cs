@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-/// <summary>Jobs 4 and 5: main menu (without the tutorial) and settings.</summary>
+/// <summary>The main menu (without the tutorial) and settings.</summary>
 public class MainMenuTests
 {
 	static TestGame InMainMenu()

@@ -1,6 +1,6 @@
 using Xunit;
 
-/// <summary>Jobs 1-3: start-up, register, log in.</summary>
+/// <summary>Start-up, register, log in.</summary>
 public class StartTests
 {
 	[Fact]

@@ -7,7 +7,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Job 12: the story editor's console, its check, its characters, and a story it saves played by the game.</summary>
+/// <summary>The story editor's console, its check, its characters, and a story it saves played by the game.</summary>
 public class StoryEditorTests
 {
     static readonly string Dir = Application.dataPath + "/Story/";

@@ -2,7 +2,7 @@ using System;
 using System.Linq;
 using Xunit;
 
-/// <summary>Job 7 (town: floors, building) and job 8 (parties), played through the console; then the rules they rest on.</summary>
+/// <summary>The town (floors, building) and the parties, played through the console; then the rules they rest on.</summary>
 public class TownTests
 {
 	// Asset is internal to the game assembly.

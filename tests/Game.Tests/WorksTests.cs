@@ -4,7 +4,7 @@ using UnityEngine.UI;
 using Xunit;
 using Console = UnityEngine.Headless.Player;
 
-// Job 7, the town's buildings at work: cornucopia, vortex, smelter, drill ground, building events, wandering characters.
+// The town's buildings at work: cornucopia, vortex, smelter, drill ground, building events, wandering characters.
 public class WorksTests
 {
     static TestGame Open(System.Action<TestGame> setup = null)

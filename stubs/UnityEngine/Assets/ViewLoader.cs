@@ -1,4 +1,4 @@
-// Stand-in for Unity's prefab loading: builds asset GameObject trees from the JSON views described in DESIGN.md section 5.
+// Stand-in for Unity's prefab loading: builds asset GameObject trees from the JSON views (.prefab files under Assets/Resources).
 using System;
 using System.Collections.Generic;
 using System.Reflection;
